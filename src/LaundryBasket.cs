@@ -1,0 +1,137 @@
+using Constant;
+using System.Collections.Generic;
+using UniRx.Async;
+using UnityEngine;
+
+public class LaundryBasket : TouchObjBase
+{
+	[SerializeField]
+	[Me(true)]
+	private SpriteRenderer mSprite;
+
+	public Sprite[] mBasketSprites;
+
+	public int[] mSpriteChangeClothNum;
+
+	[SerializeField]
+	[Brother("Handle", true)]
+	private SpriteRenderer mHandle;
+
+	private List<HoldableObject> mContainHoldables = new List<HoldableObject>();
+
+	protected override void Awake()
+	{
+		InitTween(mHandle, mSprite);
+	}
+
+	public override bool CanLockOn()
+	{
+		// Only targetable while the player holds or grabs something.
+		if ((Player.Instance.IsHoldAny() || Player.Instance.IsGrabAny()) && base.CanLockOn())
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public override bool CanTouchWhenHold()
+	{
+		if (Player.Instance.IsHoldObj<Clothing>())
+		{
+			return true;
+		}
+		return false;
+	}
+
+	private void ApplyBasketSprite()
+	{
+		// Picks the last threshold index whose cloth count is reached; e.g. thresholds {0,3,6}
+		// with 4 items selects index 1. The thresholds must be ascending and start low enough to
+		// match an empty basket.
+		int num = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int num2) => mContainHoldables.Count >= num2);
+		mSprite.sprite = mBasketSprites[num];
+	}
+
+	protected override LockOnType GetLockOnType()
+	{
+		if (Player.Instance.IsHoldObj<Clothing>())
+		{
+			return LockOnType.Combination;
+		}
+		return base.GetLockOnType();
+	}
+
+	public override eActionTips GetLockOnActionTips()
+	{
+		if (!Player.Instance.IsHoldObj<Clothing>())
+		{
+			return base.GetLockOnActionTips();
+		}
+		return eActionTips.PutIn;
+	}
+
+	public override void DoTouchAction()
+	{
+		DoTouchActionImpl().Forget();
+	}
+
+	private async UniTask DoTouchActionImpl()
+	{
+		if (Player.Instance.IsHoldObj<Clothing>())
+		{
+			// Waits for the put-down animation before taking the item from the player.
+			await Player.Instance.StartBindWithOnetimeAnim(PlayerAction.unholditem);
+			Player.Instance.EndBind();
+			HoldableObject holdableObject = Player.Instance.StealHoldObj();
+			mContainHoldables.Add(holdableObject);
+			// Each stocked item sits 4 units higher and slightly nearer the camera than the
+			// previous, so later items layer on top.
+			holdableObject.OnStock(base.transform, new Vector3(0f, 4f * (float)mContainHoldables.Count, 0.5f + -0.01f * (float)mContainHoldables.Count));
+			holdableObject.gameObject.SetActive(value: false);
+			NoCollectReaction();
+			ApplyBasketSprite();
+			RefleshTween();
+		}
+		else if (mContainHoldables.Count > 0)
+		{
+			// Items are given back last-in, first-out.
+			HoldableObject holdableObject2 = mContainHoldables[mContainHoldables.Count - 1];
+			holdableObject2.gameObject.SetActive(value: true);
+			mContainHoldables.RemoveAt(mContainHoldables.Count - 1);
+			Player.Instance.HoldObj(holdableObject2);
+			ApplyBasketSprite();
+			RefleshTween();
+		}
+		else
+		{
+			ShowTouchCaption("LaundryBasket_Empty");
+		}
+	}
+
+	private void RefleshTween()
+	{
+		List<Renderer> list = new List<Renderer>();
+		list.Add(mRenderer);
+		foreach (HoldableObject mContainHoldable in mContainHoldables)
+		{
+			list.Add(mContainHoldable.GetRenderer());
+		}
+		ResetTween(list.ToArray());
+	}
+
+	public bool IsEmpty()
+	{
+		return mContainHoldables.Count <= 0;
+	}
+
+	/// <summary>
+	/// Hands over all items and empties the basket; the caller becomes responsible for them.
+	/// </summary>
+	public List<HoldableObject> SteelContainHoldables()
+	{
+		List<HoldableObject> result = new List<HoldableObject>(mContainHoldables);
+		mContainHoldables.Clear();
+		ApplyBasketSprite();
+		return result;
+	}
+}

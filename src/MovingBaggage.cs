@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Can be carried but is never treated as collected.
+/// </summary>
+public class MovingBaggage : HoldableObject
+{
+	public override bool IsValidCollect()
+	{
+		return false;
+	}
+}

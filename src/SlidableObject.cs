@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Collections;
+using Constant;
+using UnityEngine;
+
+/// <summary>
+/// Furniture that slides a set distance from where it started and back; it is locked while its
+/// nearby spot holds an item, unless already slid.
+/// </summary>
+public class SlidableObject : TouchCollectObjBase
+{
+
+	[SerializeField]
+	private float slideDistance;
+
+	[SerializeField]
+	private float speed;
+	[SerializeField]
+	private PlaceArea nearPlaceArea;
+
+	private bool slided = false;
+	private float orgPositionX;
+
+	protected override void Awake()
+	{
+		base.Awake();
+
+		orgPositionX = transform.position.x;
+	}
+
+	public override bool CanLockOn()
+	{
+		return base.CanLockOn() && (slided || !nearPlaceArea.IsPutAny());
+	}
+
+	public override void DoTouchAction()
+	{
+		// 閲覧済み状態を変化
+		CollectAndReaction();
+
+		// タッチしたらスライドする
+		if (slided)
+		{
+			float targetPositionX = orgPositionX;
+			slided = false;
+
+			// Coroutines are not stopped, so a touch during a move starts a second move that runs
+			// alongside the first.
+			StartCoroutine(Move(targetPositionX));
+		}
+		else
+		{
+			float targetPositionX = orgPositionX + slideDistance;
+			slided = true;
+
+			StartCoroutine(Move(targetPositionX));
+		}
+
+		Player.Instance.PlayAnimAction();
+	}
+
+	IEnumerator Move(float targetPositionX)
+	{
+		float fromX = transform.position.x;
+		// Here speed is seconds per unit of distance: distance 100 with speed 2 gives 0.02 s. If
+		// the object is already at the target the distance is 0 and timeMax becomes infinite or
+		// NaN.
+		float timeMax = speed / Mathf.Abs(targetPositionX - fromX);
+		yield return KuuCr.For(this, timeMax, time =>
+		{
+			KuuTrans.x(transform,
+			Mathf.Lerp(fromX, targetPositionX, time / timeMax)
+			);
+		});
+	}
+}
