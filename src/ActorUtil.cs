@@ -11,7 +11,7 @@ public static class ActorUtil
     /// <param name="target_x">目標座標</param>
     /// <param name="speed">移動速度</param>
     /// <returns>今回移動したベクトル</returns>
-    public static float CtrlWalkToTarget(ICharacterActor chara, float target_x, float speed)
+    public static float CtrlWalkToTarget(ICharacterActor chara, float target_x, float speed = 20.0f)
     {
         // chara must be a MonoBehaviour, so its transform can be read.
         var trans = (chara as MonoBehaviour).transform;
@@ -31,7 +31,7 @@ public static class ActorUtil
     /// <param name="target_y">目標座標</param>
     /// <param name="speed">移動速度</param>
     /// <returns>今回移動したベクトル</returns>
-    public static float CtrlClimbToTarget(ICharacterActor chara, float target_y, float speed)
+    public static float CtrlClimbToTarget(ICharacterActor chara, float target_y, float speed = 20.0f)
     {
         var trans = (chara as MonoBehaviour).transform;
         float ym = target_y - trans.position.y;
@@ -44,7 +44,7 @@ public static class ActorUtil
     /// <summary>
     /// キャラ歩き制御ベクトル　lateUpdate内でやる
     /// </summary>
-    public static Vector3 CtrlWalkToTargetVec(ICharacterActor chara, Vector3 target, float speed)
+    public static Vector3 CtrlWalkToTargetVec(ICharacterActor chara, Vector3 target, float speed = 20.0f)
     {
         var trans = (chara as MonoBehaviour).transform;
         Vector3 move_mag = target - trans.position;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx.Async;
 
-using Util = KuuLibrary.MyUtility;
 
 public class CollectionPanel : KuiPanelControl
 {

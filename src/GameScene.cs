@@ -304,7 +304,7 @@ public class GameScene :
 		else if(!mPausePanel.IsYield())
 		{
 			var end_type = mPausePanel.GetEndType();
-			if(end_type == PausePanel.eEndType.Close)
+			if(end_type == PausePanel.eEndType.Continue)
 			{
 				Sm.Set(this, ExePlayable);
 				return;
@@ -436,7 +436,7 @@ public class GameScene :
 	}
 
 	private UniTask mAreaChangeTask;
-	public void ChangeStageArea(IAreaInObj area_in_obj, AreaChangeAnim anim, bool is_player_stop)
+	public void ChangeStageArea(IAreaInObj area_in_obj, AreaChangeAnim anim, bool is_player_stop = true)
 	{
 		// Area changes are ignored unless the scene is in ExePlayable, which keeps a second change
 		// from starting during a transition, demo or pause.
@@ -456,8 +456,8 @@ public class GameScene :
 		}
 		else
 		{
-			await mPlayer.StartBindWithOnetimeAnim(anim == AreaChangeAnim.Turn ? PlayerAction.OnetimeAnimationTurn :
-				anim == AreaChangeAnim.TurnFront ? PlayerAction.OnetimeAnimationTurnFront : PlayerAction.OnetimeAnimationKakudaiOriginal);
+			await mPlayer.StartBindWithOnetimeAnim(anim == AreaChangeAnim.Turn ? PlayerAction.turn :
+				anim == AreaChangeAnim.TurnFront ? PlayerAction.turnfront : PlayerAction.action);
 		}
 		await PostChangeArea(area_in_obj);
 	}

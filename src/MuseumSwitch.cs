@@ -40,7 +40,7 @@ public class MuseumSwitch : TouchCollectObjBase, IUseStartDemo
 		// immediately.
 		if (!mIsAlreadyPush)
 		{
-			await SingletonMonoBehaviour<GameScene>.Instance.StartDemo(this, isSkippable: true);
+			await SingletonMonoBehaviour<GameScene>.Instance.StartDemo(this);
 		}
 		if (Switch != null)
 		{

@@ -84,7 +84,7 @@ public class PlaceArea : ActionObjBase
 	{
 		mPutObj = holdable;
 		mPutObj.OnStartPlaceArea();
-		mPutObj.OnUnHold(this.transform, this.transform.position, gameObject.layer);
+		mPutObj.OnUnHold(this.transform, this.transform.position, gameObject.layer, false);
 	}
 
 	public void OnTakeObject()

@@ -65,7 +65,7 @@ public class RunningPowerGeneratorRunner : TouchObjBase, IUseStartDemo
 	{
 		// The player stays bound from here until UnGrip; gripping is set only after the walk
 		// completes.
-		Player.Instance.StartBind();
+		Player.Instance.StartBind(true);
 
 		ICharacterActor chara = Player.Instance;
 

@@ -1,0 +1,10 @@
+/// <summary>
+/// Effects that EffectManager.Shot instantiates by name.
+/// </summary>
+public enum EffectList
+{
+    FootStep,
+    Twinkle,
+    DustTwinkle,
+    Symbol_ae,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that starts a demo through GameScene.StartDemo; the context names it in logs.
+/// </summary>
+public interface IUseStartDemo
+{
+    UnityEngine.Object GetContext();
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which message view shows a talk line.
+/// </summary>
+public enum NovelViewType
+{
+    Balloon,
+    Monologue,
+    Still,
+}

@@ -1,0 +1,10 @@
+namespace Constant
+{
+    /// <summary>
+    /// Level indexes named in code.
+    /// </summary>
+    public enum eLevelIndex
+    {
+        Tl1Ex,
+    }
+}
