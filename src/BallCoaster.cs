@@ -52,8 +52,8 @@ public class BallCoaster : CacheBehaviour, IUseStartDemo, IRiddle, IGate
             twinkle.Init();
         }
 
-        // Cleared progress starts repaired with balls running; both other branches start crashed
-        // with balls hidden.
+        // Cleared progress starts repaired with balls running; all repairs done starts repaired with
+        // balls hidden; no progress starts crashed with balls hidden.
         if (GameScene.Instance.IsDoneProgressEnum(StageProgress.Museum_ClearReception))
         {
             mIsStartBallFlow = true;
@@ -69,7 +69,7 @@ public class BallCoaster : CacheBehaviour, IUseStartDemo, IRiddle, IGate
             mIsStartBallFlow = false;
             for (var i = 0; i < mTwinkles.Length; i++)
             {
-                mRepairPoints[i].InitCrashed();
+                mRepairPoints[i].InitRepaired();
             }
             KuuGo.Deactivate(mBallCoasterBalls);
             return;

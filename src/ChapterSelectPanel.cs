@@ -92,8 +92,9 @@ public class ChapterSelectPanel : KuiPanelControl
         // 現在選択しているチャプターまでスライド
         var chapterIdx = PlaySaveData.gi().GetChapterIdx();
         // The saved chapter index is used as an index into unlocked chapters only. Example: with 3
-        // unlocked, index 3 or more logs a warning and leaves the slide where it was.
-        if (chapterIdx < mSelectableChapters.Count) // 未アンロックチャプターの場合はスライドしない（最初の開始時など）
+        // unlocked, index 3 or more, or -1 before any chapter is reached, logs a warning and leaves
+        // the slide where it was.
+        if (0 <= chapterIdx && chapterIdx < mSelectableChapters.Count) // 未アンロックチャプターの場合はスライドしない（最初の開始時など）
         {
             kuiPanelManager.SetCursorStartButton(mSelectableChapters[chapterIdx]);
             CtrlSlide(mSelectableChapters[chapterIdx].gameObject, true);

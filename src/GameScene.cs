@@ -287,7 +287,7 @@ public class GameScene :
 			StartViewCollection().Forget();
 		}
 		// 完全に閉じるのを待つ(OnHideManagementEndを呼び出す)
-		if (!mCollectionPanel.IsVisible() && mCollectionPanel.kuiPanelManager.IsEasing())
+		if (!mCollectionPanel.IsVisible() && !mCollectionPanel.kuiPanelManager.IsEasing())
 		{
 			mStateTutorialCollection.TryEndBind();
 			Sm.Set(this, ExePlayable);

@@ -15,6 +15,7 @@ public class GhostPlayTV : Ghost
   //---
 
   //蒸気
+  [SerializeField, Child("Steam")]
   private Transform steam;
 
   private IEnumerator openDoorCoroutine;

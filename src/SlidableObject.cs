@@ -62,10 +62,8 @@ public class SlidableObject : TouchCollectObjBase
 	IEnumerator Move(float targetPositionX)
 	{
 		float fromX = transform.position.x;
-		// Here speed is seconds per unit of distance: distance 100 with speed 2 gives 0.02 s. If
-		// the object is already at the target the distance is 0 and timeMax becomes infinite or
-		// NaN.
-		float timeMax = speed / Mathf.Abs(targetPositionX - fromX);
+		// The time is the distance over the speed: distance 100 with speed 50 gives 2 s.
+		float timeMax = Mathf.Abs(targetPositionX - fromX) / speed;
 		yield return KuuCr.For(this, timeMax, time =>
 		{
 			KuuTrans.x(transform,

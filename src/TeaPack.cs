@@ -44,7 +44,7 @@ public class TeaPack : HoldableObject
 			}
 		}
 
-		// Returns true whether or not the tea bag went in.
-		return true;
+		// Nothing happened, so the held item's own action may run.
+		return false;
 	}
 }
