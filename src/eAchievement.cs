@@ -17,4 +17,6 @@ public enum eAchievement
     PigeonEntry,
     Light,
     Dinosaur2_Get_Reaction,
+    // A ghost's reaction achievement that only scene data names (Ghost.mReactionAchievements).
+    GhostReaction,
 }
