@@ -24,7 +24,8 @@ public enum GhostProgressState
 
 public enum eCollectState
 {
-    Find,
+    // StatsSaveData counts 1 and above as found.
+    Find = 1,
 }
 
 public enum eClothCategory

@@ -59,7 +59,7 @@ namespace UnityEngine
 
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
 
-    // Moves by its velocity each physics step; no forces, no collision response.
+    // Moves by its velocity each physics step, stopping at solid boxes without a body (Physics2D.Step); no forces.
     public sealed class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
@@ -128,7 +128,7 @@ namespace UnityEngine
                         var d = rb.velocity * dt;
                         if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) d.x = 0;
                         if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) d.y = 0;
-                        rb.transform.position += (Vector3)d;
+                        rb.transform.position += (Vector3)Block(rb, d);
                     }
             var cols = LiveColliders();
             var bodies = cols.ConvertAll(c => c.attachedRigidbody);
@@ -151,6 +151,26 @@ namespace UnityEngine
             foreach (var kv in now) sContacts[kv.Key] = kv.Value;
             foreach (var kv in now) Send(kv.Value.Item1, kv.Value.Item2, old.ContainsKey(kv.Key) ? "Stay2D" : "Enter2D");
             foreach (var kv in old) if (!now.ContainsKey(kv.Key)) Send(kv.Value.a, kv.Value.b, "Exit2D");
+        }
+        // The body's own solid boxes stop against solid boxes that have no body (walls), as Unity's contacts do; no push, no bounce.
+        static Vector2 Block(Rigidbody2D rb, Vector2 d)
+        {
+            var cols = LiveColliders();
+            var v = d;
+            foreach (var o in cols.FindAll(c => !c.isTrigger && c.attachedRigidbody == rb))
+            {
+                o.Box(out var a0, out var a1);
+                foreach (var w in cols.FindAll(c => !c.isTrigger && c.attachedRigidbody == null))
+                {
+                    w.Box(out var b0, out var b1);
+                    bool xs = a0.x < b1.x && b0.x < a1.x, ys = a0.y < b1.y && b0.y < a1.y;
+                    if (ys && !xs) d.x = d.x > 0 && a1.x <= b0.x ? Math.Min(d.x, b0.x - a1.x) : d.x < 0 && a0.x >= b1.x ? Math.Max(d.x, b1.x - a0.x) : d.x;
+                    if (xs && !ys) d.y = d.y > 0 && a1.y <= b0.y ? Math.Min(d.y, b0.y - a1.y) : d.y < 0 && a0.y >= b1.y ? Math.Max(d.y, b1.y - a0.y) : d.y;
+                }
+            }
+            // A stopped axis loses its velocity.
+            if (d != v) rb.velocity = new Vector2(d.x != v.x ? 0 : rb.velocity.x, d.y != v.y ? 0 : rb.velocity.y);
+            return d;
         }
         // A destroyed collider gets nothing, but its partner still hears of the exit (as with callbacksOnDisable).
         static void Send(Collider2D a, Collider2D b, string what)
