@@ -17,7 +17,7 @@ public class StatsSaveData
     /// rebuilds it.
     /// </summary>
     private Dictionary<string, Dictionary<string, StatsArea>> mStatsAreaDictionary;
-    private Dictionary<string, eCollectState> mCollectObjStates;
+    [SerializeField] private Dictionary<string, eCollectState> mCollectObjStates;
     [SerializeField] private StatsArea[] mStatsAreaArray;
     public bool mIsScenarioEndSleep;
     public bool mIsScenarioEndGood;

@@ -48,6 +48,8 @@ namespace Game.Tests
             SaveData.gi().mLanguage = eLanguage.Japanese;
             SaveData.gi().mResolution = eResolution._1280_720;
             SaveData.gi().mIsFullScreen = false;
+            StatsSaveData.gi().FindCollectObj("HouseObj0");
+            StatsSaveData.gi().TrySyncClearLevelMax(2);
             Global.gi().Save();
 
             Reboot();
@@ -55,6 +57,9 @@ namespace Game.Tests
             // Loaded, not a first start (which would take English from the system) and applied at boot.
             Assert.Equal(eLanguage.Japanese, SaveData.gi().mLanguage);
             Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
+            // Found objects are kept across runs; the stats' clear max lasts only for the session.
+            Assert.True(StatsSaveData.gi().IsFindCollectObj("HouseObj0"));
+            Assert.Equal(-1, StatsSaveData.gi().GetClearLevelMax());
             AssertNoErrors();
         }
 
