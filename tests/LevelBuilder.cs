@@ -287,7 +287,7 @@ namespace Game.Tests
                 Icon(tip);
                 R("Label", tip, typeof(Text));
             }
-            R("StillTalkerDummy", panel.transform);
+            R("StillTalkerDummy", panel.transform, typeof(StillTalkerDummy));
             R("Image", R("CollectNotice", R("CoverUiPanel", Ui).transform, typeof(KuiComponent)).transform, typeof(Animator));
             R("EndingMenu", Ui, typeof(Animation));
             var still = R("Still", Ui, typeof(StillCtrl)).transform;
