@@ -125,10 +125,9 @@ namespace UnityEngine
                 foreach (var c in go.mComps.ToArray())
                     if (c is Rigidbody2D rb && rb.simulated && go.activeInHierarchy && rb.velocity != Vector2.zero)
                     {
-                        var d = rb.velocity * dt;
-                        if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) d.x = 0;
-                        if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) d.y = 0;
-                        rb.transform.position += (Vector3)Block(rb, d);
+                        // Constraints are not applied: they stop drift, and nothing here pushes; a script's velocity
+                        // still moves the body (the player's grab walk freezes X and walks by velocity).
+                        rb.transform.position += (Vector3)Block(rb, rb.velocity * dt);
                     }
             var cols = LiveColliders();
             var bodies = cols.ConvertAll(c => c.attachedRigidbody);
