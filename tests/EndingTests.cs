@@ -219,7 +219,7 @@ namespace Game.Tests
             RegisterTitleScene();
             level.Load(GameSceneInitInfo.MakeForEntryAtFirst(level.Info), untilPlayable: false);
             Frames(2);
-            Assert.Equal(nameof(BgmList.LastZipperRollIiCu), AudioManager.gi().CurrentBgm);
+            Assert.Equal(nameof(BgmList.LastZipperRollIiCu), PlayingBgm());
             Assert.False(level.Scene.IsPlayable());
             // Each area is shown for 8 s, then the next one comes in behind the fade.
             Frames(480);

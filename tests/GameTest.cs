@@ -47,6 +47,13 @@ namespace Game.Tests
                 Assert.Fail($"Not done after {maxFrames} frames. Last log lines:\n" + string.Join("\n", EngineHost.Logs.TakeLast(8)));
         }
 
+        /// <summary>The clip that AudioManager's BGM source plays ("" when it plays none).</summary>
+        protected static string PlayingBgm()
+        {
+            var bgm = AudioManager.gi().transform.Find("Bgm")?.GetComponent<AudioSource>();
+            return bgm != null && bgm.isPlaying ? bgm.clip.name : "";
+        }
+
         protected static void AssertNoErrors()
         {
             var bad = EngineHost.Logs.Where(l => l.StartsWith("Error:") || l.StartsWith("Exception:")).ToList();

@@ -78,7 +78,7 @@ namespace Game.Tests
             Frames(1);
             var eyecatch = GameObject.Find("CircleEyecatch");
             var fade = GameObject.Find("FadeEffect").GetComponent<Image>();
-            Assert.Equal("Logo2", AudioManager.gi().CurrentBgm);
+            Assert.Equal("Logo2", PlayingBgm());
             Assert.Equal(1f, fade.color.a);
             var entry = Find<TitleEntryPanel>();
             bool eyecatchSeen = false;
@@ -104,7 +104,7 @@ namespace Game.Tests
             OpenMenu();
             Press(Enter); // StartButton
             Until(() => Level == "Opening", 400);
-            Assert.Equal("", AudioManager.gi().CurrentBgm); // the scene came once the BGM had faded out
+            Assert.Equal("", PlayingBgm()); // the scene came once the BGM had faded out
             var first = Host.StageInfos[0].mFirstCoordinate.mCoordinate;
             Assert.True(Info.IsResetProgress && Info.IsPlayEntryDemo);
             Assert.Same(first, Info.Coordinate);

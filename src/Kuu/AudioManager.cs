@@ -17,9 +17,6 @@ public class AudioManager : SingletonBehaviourCreateDontDestroy<AudioManager>
     float mSeMaster = 1f, mBgmMaster = 1f;
     readonly List<Se2d> mSes = new List<Se2d>();
 
-    /// <summary>The name of the BGM playing now ("" when none).</summary>
-    public string CurrentBgm => mBgmName;
-
     AudioSource BgmSource
     {
         get
