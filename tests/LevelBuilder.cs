@@ -76,6 +76,23 @@ namespace Game.Tests
             return go.GetComponent<T>();
         }
 
+        /// <summary>A ghost as a scene holds one (box, sprite, animator, then `more`) at x on Area0's back plane (dark
+        /// there), its serialized lists empty as the editor saves them.</summary>
+        public G PlaceGhost<G>(string name, float x, float w, float h, params Type[] more) where G : GhostBase
+        {
+            var ghost = Place<G>(name, Plane(0), x, w, h, more.Prepend(typeof(Animator)).ToArray());
+            if (ghost is Ghost g)
+            {
+                g.mSelfTalkDefalts = g.mReactionSelfTalks = new TextAsset[0];
+                g.mReactionItems = new HoldableObject[0];
+                g.mReactionAchievements = new string[0];
+            }
+            return ghost;
+        }
+
+        /// <summary>The text of the player's monologue label.</summary>
+        public string MonologueText => Ui.Find("Monologue/Label/Text").GetComponent<TextMeshProUGUI>().text;
+
         /// <summary>A bright lamp (volume light box on the lamp layer) over world x; put it under an area, not in a plane.</summary>
         public Lamp AddLamp(Transform area, float x, float width = 200, string name = "Lamp")
         {

@@ -29,7 +29,7 @@ namespace Game.Tests
 
         void WalkUntil(string key, System.Func<bool> done) => Until(done, 600, key);
 
-        string MonologueText => level.Ui.Find("Monologue/Label/Text").GetComponent<TextMeshProUGUI>().text;
+        string MonologueText => level.MonologueText;
 
         [Fact]
         public void J8_TheLevelStartsWithItsEntryDemoThenPlaysCountsTimeAndSavesTheCoordinate()

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Example;
 using Steamworks;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -37,7 +36,7 @@ namespace Game.Tests
             Frames(3);
         }
 
-        protected string MonologueText => level.Ui.Find("Monologue/Label/Text").GetComponent<TextMeshProUGUI>().text;
+        protected string MonologueText => level.MonologueText;
 
         /// <summary>A scene demo (SceneDemo + NovelEventer) under parent, playing script.</summary>
         protected static SceneDemo Demo(string name, Transform parent, string script)
@@ -93,13 +92,9 @@ namespace Game.Tests
         /// <summary>A ghost of type T at x on Area0's back plane (dark there), with one self-talk line, clearing progress "cleared".</summary>
         protected static T Ghost<T>(LevelBuilder b, string name, float x, string cleared) where T : GhostBase
         {
-            var ghost = b.Place<T>(name, b.Plane(0), x, 40, 80, typeof(Animator), typeof(SmKeeperObj));
+            var ghost = b.PlaceGhost<T>(name, x, 40, 80, typeof(SmKeeperObj));
             ghost.mClearedProgress = cleared;
-            if (ghost is Ghost g)
-            {
-                g.mSelfTalkDefalts = new[] { new TextAsset("@wait time=0.1") };
-                g.mReactionItems = new HoldableObject[0];
-            }
+            if (ghost is Ghost g) g.mSelfTalkDefalts = new[] { new TextAsset("@wait time=0.1") };
             return ghost;
         }
 

@@ -4,7 +4,6 @@
 using System;
 using System.Linq;
 using Example;
-using TMPro;
 using UnityEngine;
 using Xunit;
 using static Example.Host;
@@ -46,17 +45,9 @@ namespace Game.Tests
             Until(() => level.Scene.IsPlayable() && P.IsIdle());
         }
 
-        string MonologueText => level.Ui.Find("Monologue/Label/Text").GetComponent<TextMeshProUGUI>().text;
+        string MonologueText => level.MonologueText;
 
-        // A ghost as a scene holds one (box, sprite, animator), its serialized lists empty as the editor saves them.
-        static G AddGhost<G>(LevelBuilder b, string name, float x, params Type[] more) where G : Ghost
-        {
-            var ghost = b.Place<G>(name, b.Plane(0), x, 40, 60, more.Prepend(typeof(Animator)).ToArray());
-            ghost.mSelfTalkDefalts = ghost.mReactionSelfTalks = new TextAsset[0];
-            ghost.mReactionItems = new HoldableObject[0];
-            ghost.mReactionAchievements = new string[0];
-            return ghost;
-        }
+        static G AddGhost<G>(LevelBuilder b, string name, float x, params Type[] more) where G : Ghost => b.PlaceGhost<G>(name, x, 40, 60, more);
 
         // A cup (children Steam, Drops, TeaPack) that a ghost judges, and the kitchen tap that fills it.
         Cup AddCup(LevelBuilder b, float x, GhostBase ghost, float tapX)

@@ -17,11 +17,8 @@ namespace Game.Tests
         /// <summary>A ghost on Area0's back plane at x (dark; x 60 is near the start), saying its self-talk lines in turn.</summary>
         public static Ghost AddGhost(LevelBuilder b, string name, float x, params string[] selfTalks)
         {
-            var ghost = b.Place<Ghost>(name, b.Plane(0), x, 30, 60, typeof(Animator));
+            var ghost = b.PlaceGhost<Ghost>(name, x, 30, 60);
             ghost.mSelfTalkDefalts = selfTalks.Select((line, i) => new TextAsset(line) { name = name + "Talk" + i }).ToArray();
-            ghost.mReactionItems = new HoldableObject[0];
-            ghost.mReactionSelfTalks = new TextAsset[0];
-            ghost.mReactionAchievements = new string[0];
             return ghost;
         }
 
