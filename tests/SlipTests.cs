@@ -1,6 +1,7 @@
 // Issue 9's six slips, each under the job it breaks: every test fails with the slip and passes with its mend (08628c6).
 // J5 chapter select before a chapter is reached, J12 a slide's time, J13 DoAction on a tea pack with other things in hand,
-// J16 the ball coaster restored after all repairs, J17 GhostPlayTV's steam, J20 the wait for the collection to close.
+// J16 the ball coaster restored after all repairs, J17 GhostPlayTV's steam, J20 the wait for the collection to close;
+// and issue 12's J18: the reception ghost's repairs go on once its fix line has ended.
 using System;
 using System.Linq;
 using Example;
@@ -146,39 +147,72 @@ namespace Game.Tests
 
         // ---------------- J16 restoring progress: the ball coaster after all repairs ----------------
 
+        // The reception ghost on its ladder at x 0, its ball coaster with two rails (twinkle, repair point, ball) at x 100 and
+        // 200, 60 up, a fix line a rail and a demo for the end of the repairs, its ball anchor, parts and ball.
+        static GhostReception AddReception(LevelBuilder b)
+        {
+            var coaster = Obj("BallCoaster", b.Plane(0), typeof(BallCoaster));
+            var balls = Obj("Balls", coaster.transform).transform;
+            for (int i = 0; i < 2; i++)
+            {
+                var twinkle = Obj("PhosphorescenceTwinkle" + i, coaster.transform, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(PhosphorescenceTwinkle));
+                twinkle.transform.position = new Vector3(100 + 100 * i, StageLayer.Back.Y + 60, 0);
+                Set(Set(twinkle.GetComponent<PhosphorescenceTwinkle>(), "mEmission", twinkle.GetComponent<SpriteRenderer>()), "mCol", twinkle.GetComponent<BoxCollider2D>());
+                var point = Obj("BallCoasterRepairPoint" + i, coaster.transform, typeof(SpriteRenderer), typeof(BallCoasterRepairPoint));
+                Set(point.GetComponent<BallCoasterRepairPoint>(), "mRenderer", point.GetComponent<SpriteRenderer>());
+                Obj("BallCoasterBall" + i, balls, typeof(Animator));
+            }
+            foreach (var child in new[] { "BallCoaster_e", "BallCoaster_outofservice" }) Obj(child, coaster.transform, typeof(SpriteRenderer));
+            var ghost = AddGhost<GhostReception>(b, "GhostReception", 200, typeof(SmKeeperObj));
+            ghost.mSelfTalkWaitRepairs = ghost.mSelfTalkWaitBalls = new TextAsset[0];
+            ghost.mFixTalks = new[] { new TextAsset("@wait time=0.5") { name = "Fix0" }, new TextAsset("@wait time=0.5") { name = "Fix1" } };
+            var demo = Obj("DemoFixComplete", ghost.transform, typeof(NovelEventer), typeof(SceneDemo)).GetComponent<SceneDemo>();
+            (demo.mScript = new TextAsset("@wait time=0.1")).name = "DemoFixComplete";
+            ghost.mDemoFixComplete = demo;
+            ghost.mMoveAnchors = new[] { Obj("StepLadder", coaster.transform).transform };
+            ghost.mWaitBallAnchor = Obj("WaitBallAnchor", b.Plane(0)).transform;
+            ghost.mWaitBallAnchor.position = new Vector3(150, StageLayer.Back.Y, 0);
+            ghost.mCoasterParts = b.Place<HoldableObject>("CoasterParts", b.Plane(0), 250);
+            ghost.mBallCoasterBall = b.Place<HoldableObject>("CoasterBall", b.Plane(0), 300);
+            coaster.GetComponent<BallCoaster>().mGhost = ghost;
+            return ghost;
+        }
+
         [Fact]
         public void J16_AReloadAfterAllRepairsKeepsTheCoasterRepairedWithBallsHiddenAndTheGhostWaitingForTheBall()
         {
             GhostReception ghost = null;
-            GameObject coaster = null;
-            Transform waitBall = null;
-            Play(b =>
-            {
-                coaster = Obj("BallCoaster", b.Plane(0), typeof(BallCoaster));
-                var balls = Obj("Balls", coaster.transform).transform;
-                for (int i = 0; i < 2; i++)
-                {
-                    var twinkle = Obj("PhosphorescenceTwinkle" + i, coaster.transform, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(PhosphorescenceTwinkle));
-                    Set(Set(twinkle.GetComponent<PhosphorescenceTwinkle>(), "mEmission", twinkle.GetComponent<SpriteRenderer>()), "mCol", twinkle.GetComponent<BoxCollider2D>());
-                    var point = Obj("BallCoasterRepairPoint" + i, coaster.transform, typeof(SpriteRenderer), typeof(BallCoasterRepairPoint));
-                    Set(point.GetComponent<BallCoasterRepairPoint>(), "mRenderer", point.GetComponent<SpriteRenderer>());
-                    Obj("BallCoasterBall" + i, balls, typeof(Animator));
-                }
-                foreach (var child in new[] { "BallCoaster_e", "BallCoaster_outofservice" }) Obj(child, coaster.transform, typeof(SpriteRenderer));
-                ghost = AddGhost<GhostReception>(b, "GhostReception", 200, typeof(SmKeeperObj));
-                ghost.mMoveAnchors = new[] { Obj("StepLadder", coaster.transform).transform };
-                waitBall = Obj("WaitBallAnchor", b.Plane(0)).transform;
-                waitBall.position = new Vector3(150, StageLayer.Back.Y, 0);
-                ghost.mWaitBallAnchor = waitBall;
-                ghost.mCoasterParts = b.Place<HoldableObject>("CoasterParts", b.Plane(0), 250);
-                ghost.mBallCoasterBall = b.Place<HoldableObject>("CoasterBall", b.Plane(0), 300);
-                coaster.GetComponent<BallCoaster>().mGhost = ghost;
-            }, "Museum", nameof(StageProgress.Museum_ReceptionGiveCoasterParts), nameof(StageProgress.Museum_ReceptionFixAll));
+            Play(b => ghost = AddReception(b), "Museum", nameof(StageProgress.Museum_ReceptionGiveCoasterParts), nameof(StageProgress.Museum_ReceptionFixAll));
+            var coaster = ghost.mMoveAnchors[0].parent;
 
             Assert.All(coaster.GetComponentsInChildren<BallCoasterRepairPoint>(), p => Assert.False(p.IsCrashed()));
-            Assert.All(coaster.transform.Find("Balls").Cast<Transform>(), ball => Assert.False(ball.gameObject.activeSelf));
-            Assert.Equal(waitBall.position, ghost.transform.position);
+            Assert.All(coaster.Find("Balls").Cast<Transform>(), ball => Assert.False(ball.gameObject.activeSelf));
+            Assert.Equal(ghost.mWaitBallAnchor.position, ghost.transform.position);
             Frames(30); // play goes on with the ghost waiting
+            AssertNoErrors();
+        }
+
+        // ---------------- J18 the reception ghost's repairs (issue 12: a talk that has ended reads as null) ----------------
+
+        [Fact]
+        public void J18_TheReceptionGhostRepairsEachRailTheBlackLightShowsAfterItsFixLineAndThenWaitsForTheBall()
+        {
+            GhostReception ghost = null;
+            Play(b =>
+            {
+                ghost = AddReception(b);
+                var black = Obj("BlackLight", b.Areas[0].transform, typeof(BoxCollider2D)); // held over both rails
+                black.layer = 17;
+                black.transform.position = new Vector3(150, StageLayer.Back.Y + 60, 0);
+                (black.GetComponent<BoxCollider2D>().size, black.GetComponent<BoxCollider2D>().isTrigger) = (new Vector2(150, 40), true);
+            }, "Museum", nameof(StageProgress.Museum_ReceptionGiveCoasterParts));
+            var points = ghost.mMoveAnchors[0].parent.GetComponentsInChildren<BallCoasterRepairPoint>();
+
+            Until(() => !points[0].IsCrashed(), 900);
+            Assert.True(points[1].IsCrashed());
+            Until(() => !points[1].IsCrashed(), 900);
+            Until(() => ghost.IsWaitBall() && level.Scene.IsPlayable(), 900);
+            Assert.True(PlaySaveData.gi().IsDoneProgress(nameof(StageProgress.Museum_ReceptionFixAll)));
             AssertNoErrors();
         }
 

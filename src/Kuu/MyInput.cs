@@ -56,9 +56,9 @@ public class MyInput : SingletonBehaviourCreateDontDestroy<MyInput>
     public float GetHorizontalRaw() => Math.Sign(GetAction("Horizontal")?.ReadValue<float>() ?? 0);
     public float GetVerticalRaw() => Math.Sign(GetAction("Vertical")?.ReadValue<float>() ?? 0);
 
-    // Debug keys read the keyboard itself, whatever the actions.
-    public bool GetDebugKey(Key key) => Keyboard.current?[key].isPressed == true;
-    public bool GetDebugKeyDown(Key key) => Keyboard.current?[key].wasPressedThisFrame == true;
+    // Debug keys read the keyboard itself, whatever the actions, and only in a develop build.
+    public bool GetDebugKey(Key key) => KuuDebug.isDevelop && Keyboard.current?[key].isPressed == true;
+    public bool GetDebugKeyDown(Key key) => KuuDebug.isDevelop && Keyboard.current?[key].wasPressedThisFrame == true;
 
     #region bindings
 

@@ -40,7 +40,13 @@ public abstract class NovelEngine
         foreach (var proc in mProcs.Values) proc.GetNovelMessage().Presenter.SetViews(views);
     }
 
-    public static implicit operator bool(NovelEngine e) => (object)e != null;
+    // Like a destroyed Unity object, an engine that has ended reads as null (== null, != null and as a bool).
+    static bool IsAlive(NovelEngine e) => (object)e != null && !e.mIsEnd;
+    public static implicit operator bool(NovelEngine e) => IsAlive(e);
+    public static bool operator ==(NovelEngine a, NovelEngine b) => (object)a == null || (object)b == null ? !IsAlive(a) && !IsAlive(b) : ReferenceEquals(a, b);
+    public static bool operator !=(NovelEngine a, NovelEngine b) => !(a == b);
+    public override bool Equals(object o) => base.Equals(o);
+    public override int GetHashCode() => base.GetHashCode();
 
     internal static void AddPlaying(NovelEngine e) => sEngines.Add(e);
 
