@@ -18,7 +18,7 @@ namespace Game.Tests
     public class LevelBuilder
     {
         public const float LitX = -200, DarkX = 120, Door0X = 300, Door1X = 1100, LinkerX = 1750, AnchorX = -350;
-        const int cPlayerLayer = 22, cWallLayer = 23, cLampLayer = 8;
+        const int cPlayerLayer = 22, cWallLayer = 23, cLampLayer = 8, cBlackLightLayer = 17;
 
         public string Level { get; }
         public StageInfo Info => StageInfos[Global.GetProductLevelIdx(Level)];
@@ -107,6 +107,15 @@ namespace Game.Tests
             var lamp = go.GetComponent<Lamp>();
             lamp.mOutAreaSyncEmissions = new SpriteRenderer[0];
             return lamp;
+        }
+
+        /// <summary>A black light (a w x h trigger box on the black light layer) centred at world (x, y); put it under an area.</summary>
+        public void AddBlackLight(Transform area, float x, float y, float w, float h)
+        {
+            var go = Obj("BlackLight", area, typeof(BoxCollider2D));
+            go.layer = cBlackLightLayer;
+            go.transform.position = new Vector3(x, y, 0);
+            (go.GetComponent<BoxCollider2D>().size, go.GetComponent<BoxCollider2D>().isTrigger) = (new Vector2(w, h), true);
         }
 
         static float FloorY(Transform t)

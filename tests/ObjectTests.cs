@@ -39,7 +39,7 @@ namespace Game.Tests
         protected string MonologueText => level.MonologueText;
 
         /// <summary>A scene demo (SceneDemo + NovelEventer) under parent, playing script.</summary>
-        protected static SceneDemo Demo(string name, Transform parent, string script)
+        internal static SceneDemo Demo(string name, Transform parent, string script)
         {
             var demo = Host.Obj(name, parent, typeof(NovelEventer), typeof(SceneDemo)).GetComponent<SceneDemo>();
             demo.mScript = new TextAsset(script) { name = name };
@@ -287,10 +287,7 @@ namespace Game.Tests
             {
                 var spot = b.AddLamp(b.Areas[0].transform, 100, 60, "SpotLamp");
                 spot.gameObject.layer = spot.transform.Find("VolumeLight").gameObject.layer = 13;
-                var black = Host.Obj("BlackLight", b.Areas[0].transform, typeof(BoxCollider2D));
-                black.layer = 17;
-                black.transform.position = new Vector3(-50, -250, 0);
-                (black.GetComponent<BoxCollider2D>().size, black.GetComponent<BoxCollider2D>().isTrigger) = (new Vector2(60, 400), true);
+                b.AddBlackLight(b.Areas[0].transform, -50, -250, 60, 400);
                 vase = b.Place<HoldableObject>("Vase", b.Plane(0), 100);
                 pot = b.Place<HoldableObject>("Pot", b.Plane(0), -50);
                 screen = b.Place<Display>("Screen", b.Plane(0), 30);

@@ -166,9 +166,7 @@ namespace Game.Tests
             var ghost = AddGhost<GhostReception>(b, "GhostReception", 200, typeof(SmKeeperObj));
             ghost.mSelfTalkWaitRepairs = ghost.mSelfTalkWaitBalls = new TextAsset[0];
             ghost.mFixTalks = new[] { new TextAsset("@wait time=0.5") { name = "Fix0" }, new TextAsset("@wait time=0.5") { name = "Fix1" } };
-            var demo = Obj("DemoFixComplete", ghost.transform, typeof(NovelEventer), typeof(SceneDemo)).GetComponent<SceneDemo>();
-            (demo.mScript = new TextAsset("@wait time=0.1")).name = "DemoFixComplete";
-            ghost.mDemoFixComplete = demo;
+            ghost.mDemoFixComplete = StageObjectTest.Demo("DemoFixComplete", ghost.transform, "@wait time=0.1");
             ghost.mMoveAnchors = new[] { Obj("StepLadder", coaster.transform).transform };
             ghost.mWaitBallAnchor = Obj("WaitBallAnchor", b.Plane(0)).transform;
             ghost.mWaitBallAnchor.position = new Vector3(150, StageLayer.Back.Y, 0);
@@ -201,10 +199,7 @@ namespace Game.Tests
             Play(b =>
             {
                 ghost = AddReception(b);
-                var black = Obj("BlackLight", b.Areas[0].transform, typeof(BoxCollider2D)); // held over both rails
-                black.layer = 17;
-                black.transform.position = new Vector3(150, StageLayer.Back.Y + 60, 0);
-                (black.GetComponent<BoxCollider2D>().size, black.GetComponent<BoxCollider2D>().isTrigger) = (new Vector2(150, 40), true);
+                b.AddBlackLight(b.Areas[0].transform, 150, StageLayer.Back.Y + 60, 150, 40); // held over both rails
             }, "Museum", nameof(StageProgress.Museum_ReceptionGiveCoasterParts));
             var points = ghost.mMoveAnchors[0].parent.GetComponentsInChildren<BallCoasterRepairPoint>();
 
