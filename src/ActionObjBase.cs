@@ -94,7 +94,8 @@ public abstract class ActionObjBase : CacheBehaviour
         }
 
         // One yoyo cycle lasts 0.3125 s, pulsing between the fade and on colours; it starts paused
-        // and waits for LockOn.
+        // and waits for LockOn. A tween made before for fewer renderers is killed first.
+        mLockTween?.Kill();
         mLockTween = DOTween.To(t =>
         {
             CtrlLockOnColor(Color.Lerp(mLockOnFadeColor, mLockOnColor, t));

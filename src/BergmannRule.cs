@@ -57,8 +57,7 @@ public class BergmannRule : GateBase
     }
 
     /// <summary>
-    /// Updating by the clip length jumps to the last frame; mIsOpen and the lamp are left unchanged
-    /// here.
+    /// Updating by the clip length jumps to the last frame; the lamp opens at once with it.
     /// </summary>
     public override void OpenNoReaction()
     {
@@ -67,5 +66,7 @@ public class BergmannRule : GateBase
         mAnim.Update(clip.length);
         mAnim.enabled = false;
         mFennecPutArea.gameObject.SetActive(true);
+        mLamp.OpenNoReaction();
+        mIsOpen = true;
     }
 }

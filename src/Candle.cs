@@ -14,7 +14,7 @@ public class Candle : CacheBehaviour, ICollectObj {
 	void OnTriggerStay2D(Collider2D collision) {
 		// Only a collider whose parent carries a Fireworks reacts, and only while the player is
 		// holding that same fireworks; anything else touching the candle is ignored.
-		if( !collision.transform.parent.TryGetComponent(out Fireworks fireworks) ) {
+		if( !collision.transform.parent || !collision.transform.parent.TryGetComponent(out Fireworks fireworks) ) {
 			return;
 		}
 		if( !Player.Instance.IsHoldObj(fireworks) ) {

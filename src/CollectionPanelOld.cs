@@ -114,8 +114,8 @@ public class CollectionPanelOld : KuiPanelControl
             int tab_idx = Global.GetProductLevelIdx(current_level_name);
             ChangeTab(tab_idx);
 
-            // When the current level is not a product level mTabIdx stays -1, and OnShow then
-            // calls ChangeTab(-1), which indexes out of range.
+            // When the current level is not a product level mTabIdx stays -1, and OnShow opens
+            // the first tab.
             var first_btn = mStageCollections[mTabIdx][mSelectCollectInStageIdx[mTabIdx]];
             this.kuiPanelManager.SetCursorStartButton(first_btn);
         }
@@ -135,7 +135,7 @@ public class CollectionPanelOld : KuiPanelControl
 
     public override void OnShow()
     {
-        ChangeTab(mTabIdx);
+        ChangeTab(Mathf.Max(mTabIdx, 0));
     }
 
     void RefleshIconColor()

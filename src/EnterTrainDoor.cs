@@ -88,6 +88,7 @@ public class EnterTrainDoor : TouchObjBase, IAreaInObj, IGate, IUseStartDemo {
     }
 
     public async UniTask Open() {
+        mIsOpen = true;
         AudioManager.gi().Play2dSe("train_openDoor", 1f, 1f);
         // Door moves are relative to where the door is now, so calling Open twice slides each door
         // a further cDoorOpenDis. Open moves the left door left and the right door right; Close
@@ -105,6 +106,7 @@ public class EnterTrainDoor : TouchObjBase, IAreaInObj, IGate, IUseStartDemo {
     }
 
     public async UniTask Close() {
+        mIsOpen = false;
         AudioManager.gi().Play2dSe("train_closeDoor", 1f, 1f);
         Vector3 left_to = mDoorLeft.transform.localPosition + Vector3.right * cDoorOpenDis;
         Vector3 left_from = mDoorLeft.transform.localPosition;
@@ -122,6 +124,7 @@ public class EnterTrainDoor : TouchObjBase, IAreaInObj, IGate, IUseStartDemo {
     /// position.
     /// </summary>
     public void OpenNoReaction() {
+        mIsOpen = true;
         mDoorLeft.transform.localPosition += Vector3.right * -cDoorOpenDis;
         mDoorRight.transform.localPosition += Vector3.right * cDoorOpenDis;
     }

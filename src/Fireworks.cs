@@ -259,8 +259,9 @@ public class Fireworks : HoldableObject
 
     public void OnPutBucket()
     {
-        // The bucket puts it out without ApplyAnim; the fire object is just hidden.
+        // The bucket puts it out without ApplyAnim; the fire object and its light are just hidden.
         mFire.gameObject.SetActive(false);
+        mLamp.Hide();
         mHeatTime = 0;
         mFireState = FireState.Dead;
         if (mFireworksSe != null)

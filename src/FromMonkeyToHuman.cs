@@ -43,6 +43,7 @@ public class FromMonkeyToHuman : GateBase {
         return default(UniTask);
     }
     public override void CloseNoReaction() {
+        mIsOpen = false;
         Hide(mAustraloid);
         Hide(mMongoloid);
         Hide(mCaucasian);

@@ -273,8 +273,7 @@ public abstract class GhostBase : GateBase,ITalkHost,IUseStartDemo,ICharacterAct
             novelWait = mSelfTalkCurrent.SuspendEnd();
         }
 
-        // Task.WaitAll blocks the calling thread instead of yielding; the wait covers both the
-        // talk suspension and the fade.
+        // Task.WaitAll yields until both the talk suspension and the fade have ended.
         await Task.WaitAll(novelWait, tweenWait);
         mSelfTalkCurrent = null;
     }

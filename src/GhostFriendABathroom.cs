@@ -12,7 +12,7 @@ public class GhostFriendABathroom : GhostFriendABase
 		// visible, during play, and with the bath uncovered.
 		if (IsExistAndNotCleared() && IsVisible() &&
 			GameScene.Instance.IsPlayable() && !mBathCover.IsCovered() && !mIsWet && 
-			collision.transform.parent.GetComponent<ShowerHead>())
+			collision.transform.parent && collision.transform.parent.GetComponent<ShowerHead>())
 		{
 			mIsWet = true;
 		}

@@ -18,7 +18,7 @@ public class GhostParabola : Ghost, IUseSm
     bool mIsParabolaTalking;
 
     /// <summary>
-    /// -1 so the first successful answer pre-increments the index to 0.
+    /// -1 so the first riddle line started after an answer is 0.
     /// </summary>
     int mParabolaTalkIdx = -1;
     bool mIsGetAnswer;
@@ -159,8 +159,10 @@ public class GhostParabola : Ghost, IUseSm
             {
                 // ExeSuccessAnswer is left only here, which plays the next riddle line once the
                 // player is near the parabola.
-                if (StartTalk(mParabolaTalks[++mParabolaTalkIdx]))
+                // The index advances only if the talk started, so a refused line is retried.
+                if (StartTalk(mParabolaTalks[mParabolaTalkIdx + 1]))
                 {
+                    mParabolaTalkIdx++;
                     Sm.Set(this, ExeParabolaTalking);
                     mIsParabolaTalking = true;
                     mIsGetAnswer = false;

@@ -96,7 +96,7 @@ public class GlobalReference : GlobalReferenceBase
         foreach (var still_prefab in mStillPrefabs) {
             if (still_prefab.name == still_name) {
                 var still = GameObject.Instantiate(still_prefab, parent);
-                if (still == null) {
+                if (still.GetComponent<CanvasGroup>() == null) {
                     Debug.LogErrorFormat($"スチル[{still_name}]にCanvasGroupがういていません");
                 }
                 return still;

@@ -221,10 +221,10 @@ public class Lamp : CacheBehaviour, IGate
     const float cFadeSpeed = 1.2156863f;
     private void FadeVolumeLight(Color to_color)
     {
-        // Pauses the running fade so two tweens never write to the color at the same time.
+        // Kills the running fade so two tweens never write to the color at the same time.
         if (mFadeTween != null && mFadeTween.IsPlaying())
         {
-            mFadeTween.Pause();
+            mFadeTween.Kill();
             mFadeTween = null;
         }
 

@@ -132,6 +132,7 @@ public class LaundryBasket : TouchObjBase
 		List<HoldableObject> result = new List<HoldableObject>(mContainHoldables);
 		mContainHoldables.Clear();
 		ApplyBasketSprite();
+		RefleshTween();
 		return result;
 	}
 }

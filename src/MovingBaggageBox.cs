@@ -106,17 +106,16 @@ public class MovingBaggageBox : TouchObjBase, IRiddle, IUseStartDemo
 	}
 
 	/// <summary>
-	/// The flag is set only after the demo and gate finish, so Update may start Clear again during
-	/// that time.
+	/// The flag is set first, so Update does not start Clear again while the demo and gate run.
 	/// </summary>
 	public async UniTask Clear()
 	{
+		mIsCleared = true;
 		await mClearDemo.StartDemo(NovelViewType.Balloon);
 		SingletonMonoBehaviour<GameScene>.Instance.ClearProgress(mClearProgress);
 		await (mOpenGate as ISwitch).ActivateAsync();
 		mCardboardBox.DisableUse();
 		mTrashBag.DisableUse();
-		mIsCleared = true;
 	}
 
 	public void ClearDebug()

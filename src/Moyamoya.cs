@@ -76,8 +76,14 @@ public class Moyamoya : GateBase
     public override void CloseNoReaction()
     {
         // The object is activated first because its active state itself is the open flag read by
-        // IsOpen.
+        // IsOpen. The cover is shown again at full alpha after an Open has faded it out.
         gameObject.SetActive(true);
+        foreach (var sprite in mCoverSprites)
+        {
+            Color temp = sprite.color;
+            temp.a = 1f;
+            sprite.color = temp;
+        }
         foreach (var col in mCoveredColliders)
         {
             col.enabled = false;

@@ -903,7 +903,7 @@ public class NovelEventer : NovelEventerBase
 		KuuDic.GetValue(ref str, attr, "name");
 
 		float	time = -1;
-		KuuNovel.Assert(!string.IsNullOrEmpty(str), "name[{0}] is not registered for bgm name", name);
+		KuuNovel.Assert(!string.IsNullOrEmpty(str), "name[{0}] is not registered for bgm name", str);
 		BgmList	bgm = KuuEnum.Parse<BgmList>(str);
 		// Waits for any fade-out to finish before the new track starts.
 		await AudioManager.gi().FadeoutBgmIfNeed(bgm);	// 名前がつけられているのでまだマッチング検査はできていない
@@ -915,7 +915,7 @@ public class NovelEventer : NovelEventerBase
 		string	str = "";
 		KuuDic.GetValue(ref str, attr, "name");
 
-		KuuNovel.Assert(!string.IsNullOrEmpty(str), "name[{0}] is not registered for bgm name", name);
+		KuuNovel.Assert(!string.IsNullOrEmpty(str), "name[{0}] is not registered for bgm name", str);
 		BgmList	bgm = KuuEnum.Parse<BgmList>(str);
 
 		// The BGM starts at volume 0 and rises to "volume" (default 1) over "time" (default 1

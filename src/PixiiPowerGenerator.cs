@@ -25,7 +25,7 @@ public class PixiiPowerGenerator : SimplePowerGenerator
         {
             mSe.Play();
         }
-        else if (mSe.isPlaying && free_rate < 0)
+        else if (mSe.isPlaying && free_rate <= 0)
         {
             mSe.Stop();
         }

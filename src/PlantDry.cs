@@ -37,7 +37,7 @@ public class PlantDry : HoldableObject
 
 	private void OnTriggerStay2D( Collider2D collision )
 	{
-		if( !mIsWet && collision.transform.parent.GetComponent<WaterHoseHead>() )
+		if( !mIsWet && collision.transform.parent && collision.transform.parent.GetComponent<WaterHoseHead>() )
 		{
 			// Adds twice the step while being sprayed; FixedUpdate takes one step off, so the net
 			// gain is one step per physics tick and about 3 s of spraying reaches cWetTimeMax.

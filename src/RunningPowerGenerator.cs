@@ -25,9 +25,8 @@ public class RunningPowerGenerator : SimplePowerGenerator
         mFanSe.pitch = Mathf.Lerp(cPitchMin, cPitchMax, free_rate);
         mFanSe.volume = Mathf.Lerp(0, cVolumeMax, free_rate);
 
-        // Angular velocity is clamped to 0 or more, so this starts the sound on any frame it is
-        // not playing.
-        if (!mFanSe.isPlaying && mAngVel >= 0)
+        // The sound plays while the fan turns and stops when it stands still.
+        if (!mFanSe.isPlaying && mAngVel > 0)
         {
             mFanSe.Play();
         }

@@ -7,7 +7,7 @@ public class SensorSwitcher : MonoBehaviour
     public Lamp targetLamp;
 
     /// <summary>
-    /// Kept after it finishes, so OnEnable may restart it; re-entering the trigger stops a pending
+    /// Kept while pending, so OnEnable may resume it; re-entering the trigger drops a pending
     /// turn-off so the lamp stays lit.
     /// </summary>
     IEnumerator turnOffCoroutin;
@@ -16,6 +16,7 @@ public class SensorSwitcher : MonoBehaviour
         if(Player.Instance.IsMyCollider(collider)){
             if(turnOffCoroutin != null){
                 StopCoroutine(turnOffCoroutin);
+                turnOffCoroutin = null;
             }
             targetLamp.Show();
         }

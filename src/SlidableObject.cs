@@ -39,13 +39,13 @@ public class SlidableObject : TouchCollectObjBase
 		CollectAndReaction();
 
 		// タッチしたらスライドする
+		// A touch during a move stops it; the new move starts from where it stopped.
+		StopAllCoroutines();
 		if (slided)
 		{
 			float targetPositionX = orgPositionX;
 			slided = false;
 
-			// Coroutines are not stopped, so a touch during a move starts a second move that runs
-			// alongside the first.
 			StartCoroutine(Move(targetPositionX));
 		}
 		else

@@ -108,12 +108,14 @@ public class TalkCtrl : CacheBehaviour
         
         // This start is not a demo, so TryEndNoDemoTalk may suspend it.
         mIsDemoTalk = false;
-        // The empty process ID marks the main story, which always uses view 0.
+        // The ended novel's hosts and view indices go with it. The empty process ID marks the main
+        // story, which always uses view 0.
+        mCurrentHosts.Clear();
+        mCurrentViewIndices.Clear();
         mCurrentHosts[""] = host;
         mCurrentViewIndices[""] = 0;
         mViews.Clear();
-        // Views are rebuilt from the new host, so indices stored for earlier hosts no longer match
-        // this list.
+        // Views are rebuilt from the new host.
         mViews.AddRange(NovelViewHelper.GetViews(host,SingletonMonoBehaviour<GameScene>.Instance.GetGameUiPanel()));
         // 吹き出しなら位置をリセットする
         if (host.ViewType == NovelViewType.Balloon)

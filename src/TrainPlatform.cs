@@ -34,7 +34,8 @@ public class TrainPlatform : CacheBehaviour, IGate
 		mIsAtPlatform = true;
 		AudioManager.gi().Play2dSe( "train_stop", 1f, 1f );
 		mAnimator.Play( "OutToIn" );
-		await UniTask.WaitUntil( () => KuuAnim.IsEndAnim( mAnimator, "OutToIn" ) );
+		// Also ends when the platform is deactivated, since the animation would never finish then.
+		await UniTask.WaitUntil( () => ( gameObject.activeInHierarchy == false || KuuAnim.IsEndAnim( mAnimator, "OutToIn" ) ) );
 		await mEnterDoor.Open();
 	}
 	

@@ -42,6 +42,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.mDone = true; }
+        public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var c in EngineHost.sCoroutines) if (c.mOwner == this && c.mRoot == routine) c.mDone = true;
