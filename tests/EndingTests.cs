@@ -143,13 +143,15 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        [Fact]
-        public void TheLastBaggageInTheTrashOpensTheBedWhoseSleepEndsInTheSleepCreditsWithUnfoundObjectsDark()
+        MovingBaggageBox box;
+        MovingBaggage baggage;
+        MovingBaggageDst trash;
+        HouseABed bed;
+
+        // "House" (no entry demo): a box (x -260) handing out its one baggage, the cardboard box (x 200) that clears,
+        // the trash bag (x -140) that kills, and the bed (x -40) that then opens; addMore adds to it.
+        LevelBuilder BaggageHouse(System.Action<LevelBuilder> addMore = null)
         {
-            MovingBaggageBox box = null;
-            MovingBaggage baggage = null;
-            MovingBaggageDst trash = null;
-            HouseABed bed = null;
             var house = LevelBuilder.Register("House", b =>
             {
                 const string wait = "@wait time=0.1";
@@ -167,20 +169,59 @@ namespace Game.Tests
                 box.mDeadDisableObjs = new ActionObjBase[] { box.mCardboardBox };
                 box.mDeadBlockCollider = Obj("DeadBlock", b.Plane(0), typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
                 box.mDeadBlockCollider.gameObject.SetActive(false);
+                addMore?.Invoke(b);
             });
             house.EntryScript = null;
+            return house;
+        }
+
+        /// <summary>Takes the baggage from the box and puts it into dst.</summary>
+        void PutBaggage(LevelBuilder house, MovingBaggageDst dst)
+        {
+            var player = house.Player;
+            WalkUntil(Left, () => player.IsTargetObject(box));
+            Frames(5);
+            Press(DoAction);
+            Until(() => player.IsHoldObj(baggage) && house.Scene.IsPlayable());
+            WalkUntil(Right, () => player.IsTargetObject(dst));
+            Frames(5);
+            Press(DoAction);
+        }
+
+        [Fact]
+        public void TheBaggageInTheCardboardClearsOnceWhileItsGateWaitsInPlay()
+        {
+            HouseLivingEntry entry = null;
+            var house = BaggageHouse(b =>
+            {
+                b.AddLamp(b.Areas[0].transform, 200, 60, "CardboardLamp");
+                var inner = Obj("InnerGates", b.Areas[0].transform, typeof(GateController)).GetComponent<GateController>();
+                (inner.mGateCaches, inner.mClearedProgress, inner.mIsEnableFocus) = (new CacheBehaviour[0], "Non", false);
+                // The living entry waits half a second in play before it opens.
+                entry = Obj("LivingEntry", b.Areas[0].transform, typeof(HouseLivingEntry)).GetComponent<HouseLivingEntry>();
+                (entry.mBlockingDepthHoles, entry.mBlockingRoomLampSwitches, entry.mGateInner) = (new DepthHole[0], new RoomLampSwitch[0], inner);
+                entry.mLampCorriderLeak = b.AddLamp(b.Areas[0].transform, 350, 20, "CorridorLeak");
+                box.mOpenGate = entry;
+            });
+            house.Load(GameSceneInitInfo.MakeForEntryAtFirst(house.Info));
+            PutBaggage(house, box.mCardboardBox);
+            Until(() => PlaySaveData.gi().IsDoneProgress(box.mClearProgress), 900);
+            // The clear demo does not start again while the entry waits.
+            Until(() => { Assert.True(house.Scene.IsPlayable()); return entry.IsActivated(); }, 60);
+            Assert.True(box.IsCleared());
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheLastBaggageInTheTrashOpensTheBedWhoseSleepEndsInTheSleepCreditsWithUnfoundObjectsDark()
+        {
+            var house = BaggageHouse();
             RegisterEndCredits();
             house.Load(GameSceneInitInfo.MakeForEntryAtFirst(house.Info));
             var player = house.Player;
             StatsSaveData.gi().FindCollectObj(StageInfos[0].mObjInfos[0].Id); // House's object found, Station's not
 
-            WalkUntil(Left, () => player.IsTargetObject(box));
-            Frames(5);
-            Press(DoAction);
-            Until(() => player.IsHoldObj(baggage) && house.Scene.IsPlayable());
-            WalkUntil(Right, () => player.IsTargetObject(trash));
-            Frames(5);
-            Press(DoAction);
+            PutBaggage(house, trash);
             Until(() => bed.CanLockOn() && house.Scene.IsPlayable());
             Assert.False(box.mCardboardBox.enabled);
             WalkUntil(Right, () => player.IsTargetObject(bed));

@@ -273,11 +273,12 @@ namespace Game.Tests
             Until(() => P.IsHoldObj<Fireworks>() && P.IsIdle());
             WalkTo(CandleX - 25); // holds its tip to the candle until it lights: demo 7
             Until(() => fireworksGhost.mSceneDemos[6].IsPlayed(), 400);
-            Assert.True(P.GetHoldObj<Fireworks>().IsFire());
+            var sparkler = P.GetHoldObj<Fireworks>();
+            Assert.True(sparkler.IsFire() && sparkler.GetComponent<Lamp>().IsBright);
             Settle();
             Assert.True(P.IsTargetObject(bucketPut));
-            Press(DoAction); // tossed into the bucket: the ghost is cleared
-            Assert.True(bucketPut.IsPutFireworks());
+            Press(DoAction); // tossed into the bucket, where it and its light go out: the ghost is cleared
+            Assert.True(bucketPut.IsPutFireworks() && !sparkler.GetComponent<Lamp>().IsBright);
             Until(() => PlaySaveData.gi().IsDoneProgress("Seaside_ClearFireworks"), 900);
             Assert.True(fireworksGhost.IsCleared() && level.Scene.IsPlayable());
             AssertNoErrors();

@@ -160,6 +160,10 @@ namespace Game.Tests
                 box = b.Place<HoldableContainer>("HatBox", b.Plane(0), -260);
                 box.mHoldable = hat = b.Place<Hat>("Hat", b.Plane(0), -260);
                 shelf = b.Place<PlaceArea>("Shelf", b.Plane(0), -150);
+                // A dry plant in the dark, walked over on the way: its trigger meets the player's own collider.
+                var plant = b.Place<PlantDry>("Plant", b.Plane(0), -60);
+                Host.Obj("Water", plant.transform, typeof(Animator));
+                Host.Obj("PlantWetWater", plant.transform, typeof(SpriteRenderer));
             });
             Assert.False(hat.gameObject.activeSelf); // stocked in the box
             WalkTo(-260);
@@ -356,19 +360,26 @@ namespace Game.Tests
         public void J16_Rule_ALoadRestoresFromTheFlagsAnAndSwitchOnlyWhenAllItsFlagsAreDoneAndClosesAControllerWhoseFlagIsNot()
         {
             Lamp andLamp = null, lamp = null;
+            BergmannRule fennec = null;
             void Add(LevelBuilder b)
             {
-                GateController Gates(string name, Lamp gate, string flag)
+                GateController Gates(string name, string flag, params CacheBehaviour[] gates)
                 {
                     var g = Host.Obj(name, b.Areas[0].transform, typeof(GateController)).GetComponent<GateController>();
-                    (g.mGateCaches, g.mClearedProgress) = (new CacheBehaviour[] { gate }, flag);
+                    (g.mGateCaches, g.mClearedProgress) = (gates, flag);
                     return g;
                 }
                 var and = Host.Obj("SwitchAnd", b.Areas[0].transform, typeof(SwitchAnd)).GetComponent<SwitchAnd>();
-                and.mLinkTo = Gates("AndGates", andLamp = b.AddLamp(b.Areas[0].transform, 0, 60, "AndLamp"), "Non");
+                and.mLinkTo = Gates("AndGates", "Non", andLamp = b.AddLamp(b.Areas[0].transform, 0, 60, "AndLamp"));
                 and.mLinkFrom = new System.Collections.Generic.List<CacheBehaviour> { and, and }; // only their count is read
                 and.mLinkFromFlags = new[] { "Station_MeetTicketGate", "Station_OpenTicketGate" };
-                Gates("Gates", lamp = b.AddLamp(b.Areas[0].transform, 150, 60, "GateLamp"), "Station_ClearGirlInTrain");
+                // A fennec gate whose own lamp starts dark opens with the other.
+                fennec = Host.Obj("Bergmann", b.Areas[0].transform, typeof(Animator), typeof(BergmannRule)).GetComponent<BergmannRule>();
+                fennec.GetComponent<Animator>().runtimeAnimatorController = EngineHost.NewAnimatorController("Bergmann", EngineHost.NewClip("Appear", 1));
+                b.Place<PlaceArea>("PlaceArea", Host.Obj("Sprite", Host.Obj("BergmannFennec_Base", fennec.transform).transform).transform, 250);
+                fennec.mLamp = b.AddLamp(b.Areas[0].transform, 250, 60, "FennecLamp");
+                fennec.mLamp.mIsBright = false;
+                Gates("Gates", "Station_ClearGirlInTrain", lamp = b.AddLamp(b.Areas[0].transform, 150, 60, "GateLamp"), fennec);
             }
             foreach (var (flags, andOpen, open) in new[] {
                 (new[] { "Station_MeetTicketGate", "Station_ClearGirlInTrain" }, false, true),
@@ -379,7 +390,7 @@ namespace Game.Tests
                 level.EntryScript = null;
                 SaveData.gi().GetPlaySaveData().CloneFrom(0, true, level.Info.mFirstCoordinate.mCoordinate, flags, new KeyValue<string, int>[0], 0);
                 level.Load(GameSceneInitInfo.MakeForEntryRestart());
-                Assert.Equal((andOpen, open), (andLamp.IsBright, lamp.IsBright));
+                Assert.Equal((andOpen, open, open, open), (andLamp.IsBright, lamp.IsBright, fennec.IsOpen(), fennec.mLamp.IsBright));
             }
             AssertNoErrors();
         }
