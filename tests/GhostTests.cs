@@ -148,6 +148,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J17_Riddle_ARiddleLineRefusedWhileAnotherGhostTalksIsPlayedAfterItAndTheAnswerClearsTheGhost()
+        {
+            GhostParabola ghost = null;
+            Ghost other = null;
+            Play(b =>
+            {
+                b.Place<Castanets>("Castanets", b.Plane(0), LevelBuilder.LitX, 30, 40, typeof(Animator));
+                ghost = Ghost<GhostParabola>(b, "ParabolaGhost", GhostX, "Non");
+                ghost.mParabola = b.Place<Parabola>("Parabola", b.Plane(0), 100, 60, 80); // the castanets sound in its box
+                Host.Obj("TalkAnchor", ghost.mParabola.transform);
+                ghost.mParabolaTalks = new[] { new TextAsset("@wait time=0.1") };
+                other = TalkTests.AddGhost(b, "OtherGhost", 40, "@wait time=1"); // beside the parabola, talking in turn
+            });
+            var talk = level.Scene.GetComponent<TalkCtrl>();
+            WalkTo(LevelBuilder.LitX);
+            Press(DoAction);
+            Until(() => P.IsHoldObj<Castanets>() && P.IsIdle());
+            WalkTo(90);
+            Until(() => talk.IsTalkHost(ghost, "")); // the riddle's first line, then the answer is awaited
+            Until(() => talk.IsTalkHost(other, ""));
+            Press(DoAction); // the answer: the next line is refused while the other ghost talks
+            Until(() => ghost.IsCleared() && level.Scene.IsPlayable(), 900);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void J17_Rule_AGhostStaysAsItWasWhileItsConditionIsNotMet()
         {
             GhostWantItem picky = null, lit = null;
