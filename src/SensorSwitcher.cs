@@ -7,8 +7,8 @@ public class SensorSwitcher : MonoBehaviour
     public Lamp targetLamp;
 
     /// <summary>
-    /// Kept while pending, so OnEnable may resume it; re-entering the trigger drops a pending
-    /// turn-off so the lamp stays lit.
+    /// Kept so OnEnable may resume a pending turn-off; re-entering the trigger drops it so the
+    /// lamp stays lit.
     /// </summary>
     IEnumerator turnOffCoroutin;
     void OnTriggerEnter2D(Collider2D collider)
