@@ -1,4 +1,4 @@
-// J1: the first Global.gi() boots the global services from the save folder.
+// The first Global.gi() boots the global services from the save folder.
 using System.IO;
 using System.Text.Json;
 using Example;

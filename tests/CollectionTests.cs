@@ -1,4 +1,4 @@
-// J20 the collection viewer and its first-time tutorial, opened with the Collection key in play.
+// The collection viewer and its first-time tutorial, opened with the Collection key in play.
 using System.Linq;
 using Example;
 using TMPro;
@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_TheCollectionKeyOpensTheFindsOfTheEnteredStagesTheCursorMovesOverThemAndCollectionOrCancelClose()
+        public void TheCollectionKeyOpensTheFindsOfTheEnteredStagesTheCursorMovesOverThemAndCollectionOrCancelClose()
         {
             level = LevelBuilder.Register("Seaside", b => AddGhostEntry(b, "Seaside", "SeasideGhost0"));
             level.EntryScript = null;
@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_TheFirstTimeTutorialRunsWhenTheStagesTriggerGhostIsFoundAndEnablesTheCollection()
+        public void TheFirstTimeTutorialRunsWhenTheStagesTriggerGhostIsFoundAndEnablesTheCollection()
         {
             level = LevelBuilder.Register(addObjects: b =>
             {
@@ -134,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_TheKeyDoesNothingWhileTheCollectionIsDisabledAndAGhostLabelFallsBackToALowerProgress()
+        public void TheKeyDoesNothingWhileTheCollectionIsDisabledAndAGhostLabelFallsBackToALowerProgress()
         {
             level = LevelBuilder.Register("Seaside", b => AddGhostEntry(b, "Seaside", "SeasideGhost0"));
             level.EntryScript = null;

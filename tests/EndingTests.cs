@@ -1,4 +1,4 @@
-// J22 level clear and endings, J23 achievements and stats, J24 debug keys.
+// Level clear and endings, achievements and stats, debug keys.
 using System.IO;
 using System.Linq;
 using Example;
@@ -59,7 +59,7 @@ namespace Game.Tests
         static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         [Fact]
-        public void J22_TheEndCreditsSetTheEndingFlagRollAndGoBackToTheTitleOnSubmit()
+        public void TheEndCreditsSetTheEndingFlagRollAndGoBackToTheTitleOnSubmit()
         {
             RegisterEndCredits();
             RegisterTitleScene();
@@ -91,7 +91,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_AClearDoorsDemoRecordsTheClearUnlocksTheNextChapterAndLoadsTheNextLevelFromItsStart()
+        public void AClearDoorsDemoRecordsTheClearUnlocksTheNextChapterAndLoadsTheNextLevelFromItsStart()
         {
             DoorLevelClear door = null;
             var station = LevelBuilder.Register("Station", b =>
@@ -277,7 +277,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J24_DebugKeysSkipTheDemoPutInTheDarkFindTheCollectionAndResetTheStoreAndTheDumpWritesThePlayLog()
+        public void DebugKeysSkipTheDemoPutInTheDarkFindTheCollectionAndResetTheStoreAndTheDumpWritesThePlayLog()
         {
             HoldableObject box = null;
             var level = LevelBuilder.Register("Station", b => box = b.Place<HoldableObject>("Box", b.Plane(0), LevelBuilder.LitX));
@@ -329,7 +329,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_WithTheStoreOwnedAchievementsAndStatsReachTheStore()
+        public void WithTheStoreOwnedAchievementsAndStatsReachTheStore()
         {
             // The store already holds a play time and an achievement from an earlier session.
             SteamAPI.Init();

@@ -1,4 +1,4 @@
-// J17 meet and clear ghosts (one per family), J18 a stage sequence (GhostFireworks), and the rules they rest on.
+// Meeting and clearing ghosts (one per family), a stage sequence (GhostFireworks), and the rules they rest on.
 using System;
 using System.Linq;
 using Example;
@@ -27,7 +27,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_BringAnItem_AGhostMetIsFoundAndTheItemBroughtClearsItWithItsDemo()
+        public void BringAnItem_AGhostMetIsFoundAndTheItemBroughtClearsItWithItsDemo()
         {
             const string flag = nameof(StageProgress.Seaside_ClearWantJuice);
             GhostWantItem ghost = null;
@@ -57,7 +57,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_PlaceAnItem_TheBonePutOnItsStandClearsTheGhostOpensItsGateAndIsBackOnTheStandAfterAReload()
+        public void PlaceAnItem_TheBonePutOnItsStandClearsTheGhostOpensItsGateAndIsBackOnTheStandAfterAReload()
         {
             const string flag = "Museum_ClearIganodon";
             GhostIganodon ghost = null;
@@ -92,7 +92,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_Proximity_AGhostClearedByNearingItPlaysTheClearEffect()
+        public void Proximity_AGhostClearedByNearingItPlaysTheClearEffect()
         {
             const string flag = "Station_ClearNear";
             GhostClearByNear ghost = null;
@@ -106,7 +106,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_Device_TheLastGeneratorAtItsMaxClearsTheGeneratorGhost()
+        public void Device_TheLastGeneratorAtItsMaxClearsTheGeneratorGhost()
         {
             const string flag = "Station_ClearGenerator";
             GhostGenerator ghost = null;
@@ -124,7 +124,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_ClearedByAnother_TheCrossWalkSwitchClearsItsGhost()
+        public void ClearedByAnother_TheCrossWalkSwitchClearsItsGhost()
         {
             const string flag = "Seaside_ClearCrossWalk";
             GhostCrossWalk ghost = null;
@@ -148,7 +148,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_Riddle_ARiddleLineRefusedWhileAnotherGhostTalksIsPlayedAfterItAndTheAnswerClearsTheGhost()
+        public void Riddle_ARiddleLineRefusedWhileAnotherGhostTalksIsPlayedAfterItAndTheAnswerClearsTheGhost()
         {
             GhostParabola ghost = null;
             Ghost other = null;
@@ -174,7 +174,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_Rule_AGhostStaysAsItWasWhileItsConditionIsNotMet()
+        public void Rule_AGhostStaysAsItWasWhileItsConditionIsNotMet()
         {
             GhostWantItem picky = null, lit = null;
             HoldableObject juice = null, cup = null;
@@ -255,7 +255,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J18_TheFireworksGhostsTutorialRunsFromTheFirstMeetingToItsClearOnThePlayersActions()
+        public void TheFireworksGhostsTutorialRunsFromTheFirstMeetingToItsClearOnThePlayersActions()
         {
             Play(AddFireworks);
             void Settle() { Until(() => level.Scene.IsPlayable() && P.IsIdle(), 900); Frames(2); }

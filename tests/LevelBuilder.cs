@@ -1,4 +1,4 @@
-// The small level a level scene of the game holds (JOBS.md §4 "Minimal level host"), built in code as the editor
+// The small level a level scene of the game holds (the minimal level host), built in code as the editor
 // saved it and registered as a product level: "Main" with two areas joined by a door pair and a linker, the player,
 // the camera, the GameScene object (with an entry demo) and UiRootGame with its panels.
 // Area0: x -400..400, StageBack + StageCenter (no StageFront), a lamp over LitX and one over its door, walls at the

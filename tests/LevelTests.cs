@@ -1,4 +1,4 @@
-// J8 run a level, J9 move, J10 target and act, J11 areas, J21 pause: the small level played with the default keys.
+// Running a level, moving, targeting and acting, areas and pause: the small level played with the default keys.
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -32,7 +32,7 @@ namespace Game.Tests
         string MonologueText => level.MonologueText;
 
         [Fact]
-        public void J8_TheLevelStartsWithItsEntryDemoThenPlaysCountsTimeAndSavesTheCoordinate()
+        public void TheLevelStartsWithItsEntryDemoThenPlaysCountsTimeAndSavesTheCoordinate()
         {
             level = LevelBuilder.Register();
             level.Load(GameSceneInitInfo.MakeForEntryAtFirst(level.Info), untilPlayable: false);
@@ -64,7 +64,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J8_ARestartResumesAtTheSavedCoordinateWithItsProgressAndNoDemoWhileAnEntryFromTheStartResetsBoth()
+        public void ARestartResumesAtTheSavedCoordinateWithItsProgressAndNoDemoWhileAnEntryFromTheStartResetsBoth()
         {
             level = LevelBuilder.Register();
             const string flag = nameof(StageProgress.Station_MeetTicketGate);
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J9_ArrowsWalkThePlayerUpToTheWallAndDownUpChangeThePlane()
+        public void ArrowsWalkThePlayerUpToTheWallAndDownUpChangeThePlane()
         {
             Play();
             Frames(2, Right); // Update starts the walk; physics moves the body from the next frame on
@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J9_ADepthMoveNeedsTheNextPlaneInTheAreaAndAClearLine()
+        public void ADepthMoveNeedsTheNextPlaneInTheAreaAndAClearLine()
         {
             // A solid box on StageCenter in front of the start: the line to that plane is blocked there.
             Play(b =>
@@ -150,7 +150,7 @@ namespace Game.Tests
         });
 
         [Fact]
-        public void J10_OnlyALitObjectIsLockedOnDoActionTakesItAndCancelActionPutsItDownInTheLight()
+        public void OnlyALitObjectIsLockedOnDoActionTakesItAndCancelActionPutsItDownInTheLight()
         {
             PlayWithBoxes();
             WalkUntil(Right, () => P.transform.position.x >= LevelBuilder.DarkX);
@@ -173,7 +173,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J10_AnObjectIsNotPutDownInTheDark()
+        public void AnObjectIsNotPutDownInTheDark()
         {
             PlayWithBoxes();
             WalkUntil(Left, () => P.IsTargetObject(box));
@@ -190,7 +190,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J11_ADoorAndALinkerMoveThePlayerBetweenTheAreas()
+        public void ADoorAndALinkerMoveThePlayerBetweenTheAreas()
         {
             Play();
             WalkUntil(Right, () => P.IsTargetObject(level.Doors[0]));
@@ -214,7 +214,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_PauseOpensTheMenuWhoseButtonsContinueOpenSettingsAndChapterSelectAndGoToTheTitle()
+        public void PauseOpensTheMenuWhoseButtonsContinueOpenSettingsAndChapterSelectAndGoToTheTitle()
         {
             Host.RegisterTitleScene();
             Play();

@@ -1,4 +1,4 @@
-// J12-J16 (examine and collect, hold and place, grab, light and power, gates): objects placed in the small level
+// Objects (examine and collect, hold and place, grab, light and power, gates) placed in the small level
 // (LevelBuilder) and played with the default keys.
 using System;
 using System.IO;
@@ -110,7 +110,7 @@ namespace Game.Tests
     public class ObjectTests : StageObjectTest
     {
         [Fact]
-        public void J12_AnInterphoneIsCollectedOnceOnItsFirstPressAndItsFifthPressUnlocksTheAchievement()
+        public void AnInterphoneIsCollectedOnceOnItsFirstPressAndItsFifthPressUnlocksTheAchievement()
         {
             Interphone phone = null;
             Play(b =>
@@ -150,7 +150,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J13_AContainerGivesItsHatWhichIsWornThenPutIntoAPlaceAreaAndTakenBack()
+        public void AContainerGivesItsHatWhichIsWornThenPutIntoAPlaceAreaAndTakenBack()
         {
             HoldableContainer box = null;
             Hat hat = null;
@@ -191,7 +191,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J14_AGrabbedCartIsDraggedByTheWalkAndLetGoWhereItStands()
+        public void AGrabbedCartIsDraggedByTheWalkAndLetGoWhereItStands()
         {
             GrabObject cart = null;
             Play(b =>
@@ -224,7 +224,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J15_ASwitchTurnsItsLampOffAndOnAndLockOnFollowsTheLight()
+        public void ASwitchTurnsItsLampOffAndOnAndLockOnFollowsTheLight()
         {
             Switcher sw = null;
             Lamp lamp = null;
@@ -252,7 +252,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J15_AGeneratorCrankedToItsMaxMovesTheGhostItPowersOnToTheNextFloor()
+        public void AGeneratorCrankedToItsMaxMovesTheGhostItPowersOnToTheNextFloor()
         {
             GhostGenerator ghost = null;
             PixiiPowerGenerator gen0 = null;
@@ -283,7 +283,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J15_Rule_LampsOfBothLampLayersLightForLockOnAndPutDownABlackLightDoesNotAndADisplayNeedsNoLight()
+        public void Rule_LampsOfBothLampLayersLightForLockOnAndPutDownABlackLightDoesNotAndADisplayNeedsNoLight()
         {
             HoldableObject vase = null, pot = null;
             Display screen = null;
@@ -316,7 +316,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J16_AButtonOpensTheGatesOfItsControllerInBothAreasRecordsItsFlagAndANewLoadRestoresThem()
+        public void AButtonOpensTheGatesOfItsControllerInBothAreasRecordsItsFlagAndANewLoadRestoresThem()
         {
             const string flag = nameof(StageProgress.Museum_ActivateMonkeyToHuman);
             FromMonkeyToHumanButton button = null;
@@ -357,7 +357,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J16_Rule_ALoadRestoresFromTheFlagsAnAndSwitchOnlyWhenAllItsFlagsAreDoneAndClosesAControllerWhoseFlagIsNot()
+        public void Rule_ALoadRestoresFromTheFlagsAnAndSwitchOnlyWhenAllItsFlagsAreDoneAndClosesAControllerWhoseFlagIsNot()
         {
             Lamp andLamp = null, lamp = null;
             BergmannRule fennec = null;

@@ -1,4 +1,4 @@
-// J7: rebinding the keyboard and gamepad controls from the title scene's settings, saved at once and applied on the next boot.
+// Rebinding the keyboard and gamepad controls from the title scene's settings, saved at once and applied on the next boot.
 using System.IO;
 using System.Linq;
 using System.Text.Json;

@@ -1,7 +1,7 @@
-// Issue 9's six slips, each under the job it breaks: every test fails with the slip and passes with its mend (08628c6).
-// J5 chapter select before a chapter is reached, J12 a slide's time, J13 DoAction on a tea pack with other things in hand,
-// J16 the ball coaster restored after all repairs, J17 GhostPlayTV's steam, J20 the wait for the collection to close;
-// and issue 12's J18: the reception ghost's repairs go on once its fix line has ended.
+// Mended slips, each under the job it breaks: every test fails with the slip and passes with its mend.
+// Chapter select before a chapter is reached, a slide's time, DoAction on a tea pack with other things in hand,
+// the ball coaster restored after all repairs, GhostPlayTV's steam, the wait for the collection to close,
+// and the reception ghost's repairs going on once its fix line has ended.
 using System;
 using System.Linq;
 using Example;
@@ -64,10 +64,10 @@ namespace Game.Tests
 
         static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
-        // ---------------- J5 chapter select ----------------
+        // ---------------- chapter select ----------------
 
         [Fact]
-        public void J5_ChapterSelectOpensFromTheTitleBeforeAnyChapterIsReached()
+        public void ChapterSelectOpensFromTheTitleBeforeAnyChapterIsReached()
         {
             Global.gi();
             SaveData.gi().mStatsSaveData.PushRecordArea("House", "Area0", new RecordArea { mExitTime = 60 }); // played before
@@ -89,10 +89,10 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ---------------- J12 examine: a slidable piece of furniture ----------------
+        // ---------------- examine: a slidable piece of furniture ----------------
 
         [Fact]
-        public void J12_ASlideLastsItsDistanceOverItsSpeedSoTheLongerSlideTakesLonger()
+        public void ASlideLastsItsDistanceOverItsSpeedSoTheLongerSlideTakesLonger()
         {
             SlidableObject shortSlide = null, longSlide = null;
             Play(b =>
@@ -117,10 +117,10 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ---------------- J13 hold and combine: a tea pack targeted with something else in hand ----------------
+        // ---------------- hold and combine: a tea pack targeted with something else in hand ----------------
 
         [Fact]
-        public void J13_DoActionOnATeaPackWithACupOfTeaInHandRunsTheCupsOwnAction()
+        public void DoActionOnATeaPackWithACupOfTeaInHandRunsTheCupsOwnAction()
         {
             Cup cup = null;
             TeaPack tea = null, spare = null;
@@ -145,7 +145,7 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ---------------- J16 restoring progress: the ball coaster after all repairs ----------------
+        // ---------------- restoring progress: the ball coaster after all repairs ----------------
 
         // The reception ghost on its ladder at x 0, its ball coaster with two rails (twinkle, repair point, ball) at x 100 and
         // 200, 60 up, a fix line a rail and a demo for the end of the repairs, its ball anchor, parts and ball.
@@ -177,7 +177,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J16_AReloadAfterAllRepairsKeepsTheCoasterRepairedWithBallsHiddenAndTheGhostWaitingForTheBall()
+        public void AReloadAfterAllRepairsKeepsTheCoasterRepairedWithBallsHiddenAndTheGhostWaitingForTheBall()
         {
             GhostReception ghost = null;
             Play(b => ghost = AddReception(b), "Museum", nameof(StageProgress.Museum_ReceptionGiveCoasterParts), nameof(StageProgress.Museum_ReceptionFixAll));
@@ -190,10 +190,10 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ---------------- J18 the reception ghost's repairs (issue 12: a talk that has ended reads as null) ----------------
+        // ---------------- the reception ghost's repairs (a talk that has ended reads as null) ----------------
 
         [Fact]
-        public void J18_TheReceptionGhostRepairsEachRailTheBlackLightShowsAfterItsFixLineAndThenWaitsForTheBall()
+        public void TheReceptionGhostRepairsEachRailTheBlackLightShowsAfterItsFixLineAndThenWaitsForTheBall()
         {
             GhostReception ghost = null;
             Play(b =>
@@ -211,10 +211,10 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ---------------- J17 ghost clearing: GhostPlayTV, the game controller and a full cup ----------------
+        // ---------------- ghost clearing: GhostPlayTV, the game controller and a full cup ----------------
 
         [Fact]
-        public void J17_GhostPlayTVShowsItsSteamInTheDarkAndTheControllerAndAFullCupPlacedClearIt()
+        public void GhostPlayTVShowsItsSteamInTheDarkAndTheControllerAndAFullCupPlacedClearIt()
         {
             GhostPlayTV ghost = null;
             Cup cup = null;
@@ -260,10 +260,10 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ---------------- J20 collection viewer ----------------
+        // ---------------- collection viewer ----------------
 
         [Fact]
-        public void J20_TheCollectionKeyOpensAndClosesTheViewerAndPlayResumesOnlyOnceItHasEasedOut()
+        public void TheCollectionKeyOpensAndClosesTheViewerAndPlayResumesOnlyOnceItHasEasedOut()
         {
             Play(null);
             var panel = level.Ui.Find("CollectionPanel").GetComponent<CollectionPanel>();

@@ -1,4 +1,4 @@
-// J19 talk scenes, cutscenes, monologues and stills: a demo script of the test's own, a ghost's self-talk, a caption.
+// Talk scenes, cutscenes, monologues and stills: a demo script of the test's own, a ghost's self-talk, a caption.
 using System.Linq;
 using CharTween;
 using Example;
@@ -30,7 +30,7 @@ namespace Game.Tests
             Until(() => label.text == line && label.maxVisibleCharacters == line.Length);
 
         [Fact]
-        public void J19_ADemoScriptTypesEachLineInItsViewAdvancesOnSubmitActsOnTheLevelAndGivesPlayBack()
+        public void ADemoScriptTypesEachLineInItsViewAdvancesOnSubmitActsOnTheLevelAndGivesPlayBack()
         {
             Lamp lamp = null;
             GameObject sign = null;
@@ -101,7 +101,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J19_AGhostsSelfTalkShowsInItsBalloonWhileASecondGhostIsRefusedUntilItEnds()
+        public void AGhostsSelfTalkShowsInItsBalloonWhileASecondGhostIsRefusedUntilItEnds()
         {
             level = LevelBuilder.Register(addObjects: b =>
             {
@@ -129,7 +129,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J19_ACaptionTypesItsDictionaryLineInTheMonologueWithItsKeywordAndHidesIt()
+        public void ACaptionTypesItsDictionaryLineInTheMonologueWithItsKeywordAndHidesIt()
         {
             CaptionObj timetable = null;
             level = LevelBuilder.Register(addObjects: b =>

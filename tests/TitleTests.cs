@@ -1,4 +1,4 @@
-// J2-J6 from the title scene: the intro and "press any key", new game (through the opening) and continue, the store
+// From the title scene: the intro and "press any key", new game (through the opening) and continue, the store
 // and quit buttons, chapter select and the general settings, driven with the keys as a player does.
 using System;
 using System.Collections.Generic;
@@ -71,7 +71,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J2_TheIntroPlaysThenAnyKeyShowsTheMenu()
+        public void TheIntroPlaysThenAnyKeyShowsTheMenu()
         {
             Host.RegisterTitleScene(playIntro: true);
             EngineHost.LoadSceneNow("TitleMenu");
@@ -99,7 +99,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J3_StartWithAnEmptyPlaySaveTypesTheOpeningThenEntersTheFirstStage()
+        public void StartWithAnEmptyPlaySaveTypesTheOpeningThenEntersTheFirstStage()
         {
             OpenMenu();
             Press(Enter); // StartButton
@@ -145,7 +145,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J4_TheStoreButtonOpensItsPageAndQuitAsksToQuit()
+        public void TheStoreButtonOpensItsPageAndQuitAsksToQuit()
         {
             OpenMenu();
             Press(Down); // SettingsButton (chapter select is hidden)
@@ -160,7 +160,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J5_AChosenChapterReplacesThePlaySaveAndLoadsItsLevel()
+        public void AChosenChapterReplacesThePlaySaveAndLoadsItsLevel()
         {
             OpenMenu(save =>
             {
@@ -239,7 +239,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J6_GeneralSettingsAreAppliedSavedToDiskAndSetBackToDefault()
+        public void GeneralSettingsAreAppliedSavedToDiskAndSetBackToDefault()
         {
             OpenMenu();
             Press(Down); // SettingsButton (chapter select is hidden)
