@@ -148,7 +148,7 @@ public abstract class AActionIconView : CacheBehaviour
 
         // Builds a layout-qualified path so one config can cover every pad of a family, e.g.
         // "<XInputController>/buttonSouth".
-        var path2 = control.device switch
+        var familyPath = control.device switch
         {
             DualShockGamepad _ => $"<DualShockGamepad>/{control.name}",
             XInputController _ => $"<XInputController>/{control.name}",
@@ -160,7 +160,7 @@ public abstract class AActionIconView : CacheBehaviour
         // the binding's effective path.
         string[] searchOrder =
         {
-            path, path2, effectivePath
+            path, familyPath, effectivePath
         };
 
         var iconConfig = default(ActionIconConfig);
@@ -220,17 +220,17 @@ public abstract class AActionIconView : CacheBehaviour
     /// </summary>
     public abstract void UpdateViewDeviceNotFound();
 
-    protected virtual void OnRebinded(IInputSystemConfig a)
+    protected virtual void OnRebinded(IInputSystemConfig config)
     {
         UpdateView();
     }
 
-    protected virtual void OnRebindReset(List<IInputSystemConfig> a)
+    protected virtual void OnRebindReset(List<IInputSystemConfig> configs)
     {
         UpdateView();
     }
 
-    protected virtual void OnDeviceChanged(InputDevice a, InputDeviceChange change)
+    protected virtual void OnDeviceChanged(InputDevice device, InputDeviceChange change)
     {
         // Only these changes redraw; removal or disconnection is left to the last-device event.
         if (change == InputDeviceChange.Enabled || change == InputDeviceChange.Reconnected
@@ -240,7 +240,7 @@ public abstract class AActionIconView : CacheBehaviour
         }
     }
 
-    protected virtual void OnLastDeviceChanged(InputDevice a)
+    protected virtual void OnLastDeviceChanged(InputDevice device)
     {
         UpdateView();
     }

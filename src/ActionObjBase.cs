@@ -137,10 +137,10 @@ public abstract class ActionObjBase : CacheBehaviour
 
     protected void AppendLockOnSprites(params Renderer[] sprites)
     {
-        var list = new List<Renderer>();
-        list.Add(mRenderer);
-        list.AddRange(sprites);
-        InitTween(list.ToArray());
+        var renderers = new List<Renderer>();
+        renderers.Add(mRenderer);
+        renderers.AddRange(sprites);
+        InitTween(renderers.ToArray());
     }
 
     protected virtual void Update()
@@ -183,14 +183,14 @@ public abstract class ActionObjBase : CacheBehaviour
     private bool CalcIsExistInFrontObject()
     {
         // Overlaps beyond 32 are ignored.
-        var list = new Collider2D[32];
+        var overlaps = new Collider2D[32];
         var filter = new ContactFilter2D();
         // Triggers count as blockers too.
         filter.useTriggers = true;
-        var count = mCollider.OverlapCollider(filter, list);
+        var count = mCollider.OverlapCollider(filter, overlaps);
         for (var i = 0; i < count; i++)
         {
-            var action_obj = list[i].GetComponent<ActionObjBase>();
+            var action_obj = overlaps[i].GetComponent<ActionObjBase>();
             if (action_obj == null)
             {
                 continue;

@@ -181,19 +181,19 @@ public static class ActorUtil
     public static bool CalcIsHideByCover(Collider2D hide_obj, ActionObjBase cover)
     {
         // At most 32 overlaps are checked, so any beyond that are ignored.
-        var o = new Collider2D[32];
+        var overlaps = new Collider2D[32];
         var filter = new ContactFilter2D() { useTriggers = true };
-        int c = hide_obj.OverlapCollider(filter, o);
-        for (int i = 0; i < c; i++)
+        int count = hide_obj.OverlapCollider(filter, overlaps);
+        for (int i = 0; i < count; i++)
         {
-            var t = o[i].GetComponent<ActionObjBase>();
-            if (t)
+            var action_obj = overlaps[i].GetComponent<ActionObjBase>();
+            if (action_obj)
             {
-                if (t == cover)
+                if (action_obj == cover)
                 {
                     // The cover hides the object only when it is in front, which means it has a
                     // smaller z.
-                    if (t.transform.position.z < hide_obj.transform.position.z)
+                    if (action_obj.transform.position.z < hide_obj.transform.position.z)
                     {
                         return true;
                     }

@@ -93,15 +93,15 @@ public class BallCoasterStand : TouchObjBase, IUseStartDemo
 			{
 				ActionGuideCtrl.gi().TryShowGuide( Player.Instance, eActionTips.LightUp );
 				Vector3 target_vel = KuuVec.LimitLength( new Vector3( myHorizontal, myVertical, 0f ), 1f ) * cMaxVel;
-				Vector3 vec = target_vel - mVel;
-				if( !KuuVec.IsNearZero( vec, 0.0001f ) )
+				Vector3 vel_diff = target_vel - mVel;
+				if( !KuuVec.IsNearZero( vel_diff, 0.0001f ) )
 				{
-					Vector3 rev = vec - vec.normalized * cAccel * KuuTime.Dt;
-					if( Vector3.Dot( rev, vec ) <= 0f )
+					Vector3 remain_diff = vel_diff - vel_diff.normalized * cAccel * KuuTime.Dt;
+					if( Vector3.Dot( remain_diff, vel_diff ) <= 0f )
 					{
-						rev = Vector3.zero;
+						remain_diff = Vector3.zero;
 					}
-					mVel = target_vel - rev;
+					mVel = target_vel - remain_diff;
 				}
 				mLightFocus.position = mHost.LimitScreenBounds( mLightFocus.position + mVel * KuuTime.Dt );
 			}

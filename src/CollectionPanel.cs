@@ -206,8 +206,8 @@ public class CollectionPanel : KuiPanelControl
 
 		for (int i = 0; i < mSelectGhosts.Count; ++i)
 		{
-			var item = mSelectGhosts[i];
-			var icon = item.mOnPressCaller;
+			var select_ghost = mSelectGhosts[i];
+			var icon = select_ghost.mOnPressCaller;
 			bool is_focus = focus_button == icon;
 
 			string button_id = KuuStr.GetSuffix(icon.gameObject.name, "Item_");
@@ -221,7 +221,7 @@ public class CollectionPanel : KuiPanelControl
 
 			// The progress mark appears only while a ghost has pending progress, and its colour
 			// follows focus.
-			bool is_progress_to_do = PlaySaveData.gi().IsGhostProgressToDo(item.mCollectInfo);
+			bool is_progress_to_do = PlaySaveData.gi().IsGhostProgressToDo(select_ghost.mCollectInfo);
 			progress_image.gameObject.SetActive(is_progress_to_do);
 			if (is_progress_to_do)
 			{
@@ -271,11 +271,11 @@ public class CollectionPanel : KuiPanelControl
 
 	public override void OnHover(GameObject button, bool hover)
 	{
-		string name;
+		string item_id;
 		OnPressCaller caller = button.GetComponent<OnPressCaller>();
 
 		// containerを持つ type( 獲得ボタン )だったら更新
-		if (KuuStr.TryGetSuffix(button.name, "Item_", out name))
+		if (KuuStr.TryGetSuffix(button.name, "Item_", out item_id))
 		{
 			// Losing hover is ignored, so focus stays on the last hovered item. Buttons without
 			// the "Item_" prefix are skipped entirely.
@@ -523,11 +523,11 @@ public class CollectionPanel : KuiPanelControl
     {
 	    for (int i = 0; i < mSelectAnyItems.Count; i++)
 	    {
-		    var item = mSelectAnyItems[i];
-		    var icon = KuuStr.GetSuffix(item.gameObject.name, "Item_");
+		    var button = mSelectAnyItems[i];
+		    var item_id = KuuStr.GetSuffix(button.gameObject.name, "Item_");
 		    // The first button whose suffix matches becomes the focus and the cursor start. If
 		    // nothing matches, only a warning is logged.
-		    if (icon == collecct_any_id)
+		    if (item_id == collecct_any_id)
 		    {
 			    mSelectIdx = i;
 			    kuiPanelManager.SetCursorStartButton(mSelectAnyItems[i]);

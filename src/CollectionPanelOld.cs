@@ -91,11 +91,11 @@ public class CollectionPanelOld : KuiPanelControl
         foreach (var obj_container in mStageObjContainers)
         {
             mStageCollections.Add(new List<OnPressCaller>());
-            foreach (Transform obj in obj_container.transform)
+            foreach (Transform child in obj_container.transform)
             {
-                if (obj.gameObject.activeSelf)
+                if (child.gameObject.activeSelf)
                 {
-                    OnPressCaller button = KuuComp.Get<OnPressCaller>(this, obj);
+                    OnPressCaller button = KuuComp.Get<OnPressCaller>(this, child);
                     mStageCollections[stage_idx].Add(button);
                 }
             }
@@ -213,16 +213,16 @@ public class CollectionPanelOld : KuiPanelControl
         List<OnPressCaller> controll_list = new List<OnPressCaller>();
         mCollectionButtonList.Clear();
 
-        foreach (var item in mTabButtonList)
+        foreach (var tab_button in mTabButtonList)
         {
-            controll_list.Add(item);
+            controll_list.Add(tab_button);
         }
 
         mStageObjContainers[mTabIdx].gameObject.SetActive(true);
-        foreach (var item in mStageCollections[mTabIdx])
+        foreach (var collect_button in mStageCollections[mTabIdx])
         {
-            controll_list.Add(item);
-            mCollectionButtonList.Add(item);
+            controll_list.Add(collect_button);
+            mCollectionButtonList.Add(collect_button);
         }
         kuiPanelManager.mPointControlls = controll_list.ToArray();
         kuiPanelManager.GetPanelCursor().RefleshCtrlButtons();
@@ -236,12 +236,12 @@ public class CollectionPanelOld : KuiPanelControl
     }
     void RefleshTabFocus()
     {
-        foreach (var item in mTabButtonList)
+        foreach (var tab_button in mTabButtonList)
         {
-            bool is_focus = mTabButtonList[mTabIdx] == item;
+            bool is_focus = mTabButtonList[mTabIdx] == tab_button;
             Color color = is_focus ? Color.white : mTabUnFocusColor;
 
-            var icon = KuuComp.GetChild<Image>(item, "Icon");
+            var icon = KuuComp.GetChild<Image>(tab_button, "Icon");
             icon.color = color;
         }
     }
@@ -295,14 +295,14 @@ public class CollectionPanelOld : KuiPanelControl
         string name_key = $"ObjectViewName/{level_name}/{collect_obj_id}";
         string description_key = $"ObjectDescription/{level_name}/{collect_obj_id}";
 
-        string name;
+        string view_name;
         string description;
 
         // Items not yet found show "???" for both name and description, even if localized text
         // exists.
         if (!StatsSaveData.gi().IsFindCollectObj(collect_obj_id))
         {
-            name = "???";
+            view_name = "???";
             description = "???";
         }
         else
@@ -320,16 +320,16 @@ public class CollectionPanelOld : KuiPanelControl
             // 名称
             if (MyLocalize.ExistsLabelKey(label_name, name_key))
             {
-                name = MyLocalize.Get(label_name, name_key);
+                view_name = MyLocalize.Get(label_name, name_key);
             }
             else
             {
                 // If no localized name exists, the raw item id is shown instead.
-                name = collect_obj_id;
+                view_name = collect_obj_id;
             }
         }
 
-        mCaptionHeader.text = name;
+        mCaptionHeader.text = view_name;
         mCaptionDescription.text = description;
     }
 
@@ -385,9 +385,9 @@ public class CollectionPanelOld : KuiPanelControl
         {
             foreach (var stage in GlobalReference.gi().mStageInfos)
             {
-                foreach (var obj in stage.mObjInfos)
+                foreach (var obj_info in stage.mObjInfos)
                 {
-                    StatsSaveData.gi().FindCollectObj(obj.Id);
+                    StatsSaveData.gi().FindCollectObj(obj_info.Id);
                 }
             }
             RefleshIconColor();

@@ -28,14 +28,14 @@ public class CreditRollCtrl : CacheBehaviour
         {
             KuuTrans.RecursiveProcess(transform, (trans)=>
             {
-                if (trans.TryGetComponent(out CreditObject co))
+                if (trans.TryGetComponent(out CreditObject credit_object))
                 {
-                    mCreditObjects.Add(co);
+                    mCreditObjects.Add(credit_object);
                 }
 
-                if (trans.TryGetComponent(out CreditGhost cg))
+                if (trans.TryGetComponent(out CreditGhost credit_ghost))
                 {
-                    mCreditGhosts.Add(cg);
+                    mCreditGhosts.Add(credit_ghost);
                 }
             }, true);
         }
@@ -56,9 +56,9 @@ public class CreditRollCtrl : CacheBehaviour
                 creditObject.TryStartSleepFade(transform);
             }
 
-            foreach (var creditObject in mCreditGhosts)
+            foreach (var creditGhost in mCreditGhosts)
             {
-                creditObject.TryStartSleepFade(transform);
+                creditGhost.TryStartSleepFade(transform);
             }
         }
     }
