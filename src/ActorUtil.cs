@@ -155,7 +155,7 @@ public static class ActorUtil
         // The layer, the parent and then the position are set in that order. The position is
         // converted by the scene for the destination area.
         trans.parent = in_info.mStageArea.GetLayerTrans(layer);
-        trans.position = GameScene.Instance.GetAreaCharaPosition(in_info.mStageArea, (Vector3)in_info.mPosition + area_in_offset);
+        trans.position = GameScene.Instance.GetAreaCharaPosition(in_info.mStageArea, in_info.mPosition + area_in_offset);
 
         return in_info;//ゲームオーバーのときのリスポーン位置のために返す
     }

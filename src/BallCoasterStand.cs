@@ -45,7 +45,7 @@ public class BallCoasterStand : TouchObjBase, IUseStartDemo
 	{
 		await SingletonMonoBehaviour<GameScene>.Instance.StartDemo( this );
 		Player.Instance.StartBind( true );
-		ICharacterActor chara = Player.Instance as ICharacterActor;
+		ICharacterActor chara = Player.Instance;
 		await UniTask.Yield();
 		await ActorUtil.WalkToTarget( chara, transform.position.x, 150f, true );
 		chara.LookDir( true );

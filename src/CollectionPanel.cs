@@ -216,7 +216,7 @@ public class CollectionPanel : KuiPanelControl
 			var progress_image = KuuComp.GetChild<Image>(icon, "ProgressIcon");
 			// Unfound ghosts always use the hidden colour, whatever the focus. Found ghosts switch
 			// between the focus and unfocus colours.
-			Color mono_color = (PlaySaveData.gi().IsFindGhost(button_id) ? (Color)(is_focus ? mIconGhostFocusColor : mIconGhostUnFocusColor) : mIconGhostHiddenColor);
+			Color mono_color = (PlaySaveData.gi().IsFindGhost(button_id) ? (is_focus ? mIconGhostFocusColor : mIconGhostUnFocusColor) : mIconGhostHiddenColor);
 			image.color = mono_color;
 
 			// The progress mark appears only while a ghost has pending progress, and its colour
