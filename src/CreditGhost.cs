@@ -28,7 +28,6 @@ public class CreditGhost : CacheBehaviour
     {
         mIsAlreadyFade = true;
         // Five-second fade to fully transparent.
-        var task = mSprite.DOFade(0f, 5f).ToAwaiter();
-        await task;
+        await mSprite.DOFade(0f, 5f).ToAwaiter();
     }
 }

@@ -36,7 +36,6 @@ public class CreditObject : CacheBehaviour
     private async UniTask StartSleepFade()
     {
         mIsAlreadyFade = true;
-        var task = mSprite.DOFade(0f, 5f).ToAwaiter();
-        await task;
+        await mSprite.DOFade(0f, 5f).ToAwaiter();
     }
 }
