@@ -33,26 +33,26 @@ public class Floor : MonoBehaviour {
 		}
 	}
     void LateUpdate() {
-		var ret = CalcPosition(mStartOffset, mStartScaleX);
-		float ret_y;
+		var offset_x = CalcPosition(mStartOffset, mStartScaleX);
+		float offset_y;
 		if( mTextureAnimSheetNumY == 1 ) {
-			ret_y = mStartOffset.y;
+			offset_y = mStartOffset.y;
 		}
 		else {
 			// Steps through vertical sheet frames: with 4 rows and 2 s per frame, at time 5 s
 			// frame is 2, offset y is start + 0.5.
-			ret_y = mStartOffset.y + (KuuMath.Mod(Mathf.FloorToInt(TimeManager.gi().GetTime() / mTextureAnimTimePerFrame)
+			offset_y = mStartOffset.y + (KuuMath.Mod(Mathf.FloorToInt(TimeManager.gi().GetTime() / mTextureAnimTimePerFrame)
 												, mTextureAnimSheetNumY) ) * 1.0f / mTextureAnimSheetNumY;
 		}
 		// Writes the offset only when it changed, so still frames cost no material updates.
-		if( mMainMat.mainTextureOffset.x != ret || mMainMat.mainTextureOffset.y != ret_y) {
-			mMainMat.SetTextureOffset("_MainTex", new Vector2(ret, ret_y));
+		if( mMainMat.mainTextureOffset.x != offset_x || mMainMat.mainTextureOffset.y != offset_y) {
+			mMainMat.SetTextureOffset("_MainTex", new Vector2(offset_x, offset_y));
 			if( mReflectionMaskMat ) {
-				mReflectionMaskMat.SetTextureOffset("_MainTex", new Vector2(ret, mReflectionStartOffset.y));
+				mReflectionMaskMat.SetTextureOffset("_MainTex", new Vector2(offset_x, mReflectionStartOffset.y));
 			}
 			if( mUseMask ) {
-				var mask_ret = CalcPosition(mMaskStartOffset, mMaskScaleX);
-				mMainMat.SetTextureOffset("_MaskTex", new Vector2(mask_ret, mMaskStartOffset.y));
+				var mask_offset_x = CalcPosition(mMaskStartOffset, mMaskScaleX);
+				mMainMat.SetTextureOffset("_MaskTex", new Vector2(mask_offset_x, mMaskStartOffset.y));
 			}
 		}
 		// The floor mesh follows the camera in x while its texture scrolls, giving an endless

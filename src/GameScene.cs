@@ -330,11 +330,11 @@ public class GameScene :
 		mCurrentStageArea.OnExitArea();
 		// Scene activation waits for the BGM fade-out to finish, so the music does not cut off
 		// abruptly.
-		var bgm = AudioManager.gi().FadeoutBgm();
+		var bgm_fade_task = AudioManager.gi().FadeoutBgm();
 
 		var op = new MyLoadLevelOption
 		{
-			mSceneActivateWaitTask = bgm,
+			mSceneActivateWaitTask = bgm_fade_task,
 		};
 		await Global.gi().MyLoadLevelTs("TitleMenu", op);
 	}

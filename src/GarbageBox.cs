@@ -39,12 +39,12 @@ public class GarbageBox : TouchObjBase
 		if(CanToss())
 		{
 			// The held object is taken from the player before it is hidden.
-			var obj = Player.Instance.StealHoldObj();
-            obj.gameObject.SetActive(false);
+			var tossedObj = Player.Instance.StealHoldObj();
+            tossedObj.gameObject.SetActive(false);
 			Player.Instance.PlayAnimAction();
 			AudioManager.gi().Play2dSe(SeList.GarbageCan);
 
-			if (obj is ToiletPaperEmpty)
+			if (tossedObj is ToiletPaperEmpty)
 			{
 				// Throwing away the empty roll unlocks an achievement.
 				GlobalReference.gi().TryUnlockAchievement(eAchievement.TossToilet);
