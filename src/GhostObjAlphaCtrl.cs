@@ -22,14 +22,14 @@ public class GhostObjAlphaCtrl : CacheBehaviour {
 	public void UpdateVisibleWithLamp() {
 		// Inside the lamp light the object hides; outside it shows again; the same rule drives
 		// existence in UpdateExistWithLamp.
-		var temp = !LampUtil.CalcIsInLamp(mCheckCollider);
-		if( !temp && mVisible ) Hide();
-		if( temp && !mVisible ) Show();
+		var isOutOfLamp = !LampUtil.CalcIsInLamp(mCheckCollider);
+		if( !isOutOfLamp && mVisible ) Hide();
+		if( isOutOfLamp && !mVisible ) Show();
 	}
 	public void UpdateExistWithLamp() {
-		var temp = !LampUtil.CalcIsInLamp(mCheckCollider);
-		if( !temp && mIsExist ) Disappear();
-		if( temp && !mIsExist ) Appear();
+		var isOutOfLamp = !LampUtil.CalcIsInLamp(mCheckCollider);
+		if( !isOutOfLamp && mIsExist ) Disappear();
+		if( isOutOfLamp && !mIsExist ) Appear();
 	}
 	public void UpdateAlphaBoth() {
 		CtrlAlpha();

@@ -54,8 +54,8 @@ public class GhostPlayTV : Ghost
 
   bool CheckCupPlaceArea()
   {
-    Cup cp = targetCupPlaceArea.TryGetPutObj<Cup>();
-    if (cp && cp.IsWaterFull())
+    Cup cup = targetCupPlaceArea.TryGetPutObj<Cup>();
+    if (cup && cup.IsWaterFull())
     {
       return true;
     }

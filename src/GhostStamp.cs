@@ -69,20 +69,20 @@ public class GhostStamp : Ghost
     }
 
     //返事をする
-    var result = false;
+    var isTalkStarted = false;
     //親子
     if (mTalker[mSelfTalkDefaultIdx] == eGhostStampTalker.This)
     {
-      result = StartTalk(mSelfTalkDefalts[mSelfTalkDefaultIdx]);
+      isTalkStarted = StartTalk(mSelfTalkDefalts[mSelfTalkDefaultIdx]);
     }
     //ママさん
     else
     {
-      result = mMother.StartTalkWithChild(mSelfTalkDefalts[mSelfTalkDefaultIdx]);
+      isTalkStarted = mMother.StartTalkWithChild(mSelfTalkDefalts[mSelfTalkDefaultIdx]);
     }
 
     //成功したら次へ
-    if (result)
+    if (isTalkStarted)
     {
       // The index moves on only when the talk started; Mod wraps it back to 0 after the last line.
       mSelfTalkDefaultIdx = KuuMath.Mod(mSelfTalkDefaultIdx + 1, mSelfTalkDefalts.Length);

@@ -6,7 +6,7 @@ public class Interphone : TouchCollectObjBase
 	public override void DoTouchAction()
 	{
 		InterphoneCounter interphoneCounter = InterphoneCounter.gi();
-		bool flag = false;
+		bool isPushMany = false;
 		// With no counter in the scene, every press falls through to the plain collect reaction.
 		if (interphoneCounter != null)
 		{
@@ -15,10 +15,10 @@ public class Interphone : TouchCollectObjBase
 			// repeat.
 			if (interphoneCounter.IsPushMany())
 			{
-				flag = true;
+				isPushMany = true;
 			}
 		}
-		if (flag)
+		if (isPushMany)
 		{
 			ShowTouchCaption("InterphoneMany");
 			GlobalReference.gi().TryUnlockAchievement(eAchievement.INTERPHONE_MANY);

@@ -15,7 +15,7 @@ public class Kettle : TouchCollectObjBase
 
 	public override void DoTouchAction()
 	{
-		bool flag = false;
+		bool isTeaReaction = false;
 		// Only a cup that is not yet full triggers the tea reaction; otherwise the kettle acts as
 		// a normal collectable.
 		if (Player.Instance.IsHoldObj<Cup>() && !Player.Instance.GetHoldObj<Cup>().IsWaterFull())
@@ -24,9 +24,9 @@ public class Kettle : TouchCollectObjBase
 			Player.Instance.PlayAnimAction();
 			ShowTouchCaption("TeaWithKettle");
 			GlobalReference.gi().TryUnlockAchievement(eAchievement.TEA_WITH_KETTLE);
-			flag = true;
+			isTeaReaction = true;
 		}
-		if (!flag)
+		if (!isTeaReaction)
 		{
 			CollectAndReaction();
 		}
