@@ -47,9 +47,9 @@ public class GhostMother : Ghost
         var dust_areas = new System.Collections.Generic.List<DustArea>();
         KuuTrans.RecursiveProcess(stage_area.transform.parent, (trans) =>
         {
-            if (trans.TryGetComponent(out DustArea component))
+            if (trans.TryGetComponent(out DustArea dust_area))
             {
-                dust_areas.Add(component);
+                dust_areas.Add(dust_area);
             }
         });
         mDustAreas = dust_areas.ToArray();

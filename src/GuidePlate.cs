@@ -66,11 +66,11 @@ public class GuidePlate : TouchObjBase {
 		NoCollectReaction();
 		await KuuTime.Wait(0.2f);
 		Player.Instance.EndBind();
-		var gm = GhostMeetingMove.gi();
+		var meetingGhost = GhostMeetingMove.gi();
 		// When the meeting ghost takes the guide the blink lasts while it keeps guiding; otherwise
 		// the plate blinks for 4 seconds only.
 		if( !mIsEnableGuide ) {
-			if( gm && gm.GuideTo(mGuideTo) ) {
+			if( meetingGhost && meetingGhost.GuideTo(mGuideTo) ) {
 				mIsEnableGuide = true;
 				mGuideDummyKeepTime = 0;
 			}
@@ -105,9 +105,9 @@ public class GuidePlate : TouchObjBase {
 		}
 
 		if( mIsEnableGuide ) {
-			var gm = GhostMeetingMove.gi();
+			var meetingGhost = GhostMeetingMove.gi();
 			// The guide ends as soon as the ghost is gone or guides elsewhere.
-			if( gm == null || !gm.IsGuideToTarget(mGuideTo) ) {
+			if( meetingGhost == null || !meetingGhost.IsGuideToTarget(mGuideTo) ) {
 				StopBlinking();
 				mIsEnableGuide = false;
 			}

@@ -18,11 +18,11 @@ public class HouseLivingEntry : CacheBehaviour, ISwitch {
 		}
 	}
 	void ActivateInner() {
-		foreach( var ele in mBlockingDepthHoles ) {
-			ele.gameObject.SetActive(true);
+		foreach( var depthHole in mBlockingDepthHoles ) {
+			depthHole.gameObject.SetActive(true);
 		}
-		foreach( var ele in mBlockingRoomLampSwitches ) {
-			ele.EnableUse();
+		foreach( var roomLampSwitch in mBlockingRoomLampSwitches ) {
+			roomLampSwitch.EnableUse();
 		}
 		mIsActivated = true;
 	}
@@ -37,11 +37,11 @@ public class HouseLivingEntry : CacheBehaviour, ISwitch {
 		await mGateInner.ActivateAsync();
 	}
 	public void Deactivate() {
-		foreach( var ele in mBlockingDepthHoles ) {
-			ele.gameObject.SetActive(false);
+		foreach( var depthHole in mBlockingDepthHoles ) {
+			depthHole.gameObject.SetActive(false);
 		}
-		foreach( var ele in mBlockingRoomLampSwitches ) {
-			ele.DisableUse();
+		foreach( var roomLampSwitch in mBlockingRoomLampSwitches ) {
+			roomLampSwitch.DisableUse();
 		}
 		mGateInner.Deactivate();
 		// Only deactivation shows the leaking corridor lamp; activation never hides it.

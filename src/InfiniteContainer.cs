@@ -38,23 +38,23 @@ public class InfiniteContainer : TouchCollectObjBase
 	public override void DoTouchAction()
 	{
 		CollectAndReaction();
-		GameObject gameObject = Object.Instantiate(mHoldablePrefab, base.transform);
-		gameObject.name = mHoldablePrefab.name;
-		HoldableObject holdableObject = KuuComp.Get<HoldableObject>(this, gameObject.transform);
+		GameObject spawnedObject = Object.Instantiate(mHoldablePrefab, base.transform);
+		spawnedObject.name = mHoldablePrefab.name;
+		HoldableObject holdableObject = KuuComp.Get<HoldableObject>(this, spawnedObject.transform);
 		holdableObject.gameObject.SetActive(value: true);
-		int num = mLastOrderOffset;
+		int orderOffset = mLastOrderOffset;
 		// Picks a sort offset in -6..-1 that differs from the previous one, so two consecutive
 		// items don't share a draw order; the 1000-try cap bounds the loop.
 		for (int i = 0; i < 1000; i++)
 		{
-			num = Random.Range(-6, 0);
-			if (num != mLastOrderOffset)
+			orderOffset = Random.Range(-6, 0);
+			if (orderOffset != mLastOrderOffset)
 			{
 				break;
 			}
 		}
-		mLastOrderOffset = num;
-		holdableObject.SetOrderOffset(num);
+		mLastOrderOffset = orderOffset;
+		holdableObject.SetOrderOffset(orderOffset);
 		Player.Instance.HoldObj(holdableObject);
 		mTakenHoldables.Add(holdableObject);
 		if (!string.IsNullOrEmpty(mTouchSe))
@@ -63,7 +63,7 @@ public class InfiniteContainer : TouchCollectObjBase
 		}
 		// Once a fourth item is taken, the oldest fades out and is dropped, keeping at most
 		// cLimitNum (3) tracked.
-		if (mTakenHoldables.Count > 3)
+		if (mTakenHoldables.Count > cLimitNum)
 		{
 			mTakenHoldables[0].HideFade();
 			mTakenHoldables.RemoveAt(0);

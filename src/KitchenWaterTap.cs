@@ -50,14 +50,14 @@ public class KitchenWaterTap : TouchObjBase, IUseStartDemo
 	{
 		// The animation and the two-second water timer start together, so the water is shown for
 		// at least two seconds whatever the length of the animation.
-		var task = Player.Instance.StartBindWithOnetimeAnim( PlayerAction.action );
+		var pl_action = Player.Instance.StartBindWithOnetimeAnim( PlayerAction.action );
 
 		var wait_water = KuuTime.Wait( 2f );
 		mWater.gameObject.SetActive( true );
 
 		AudioManager.gi().Play2dSe(SeList.mechanic06);
 
-		await task;
+		await pl_action;
 		Player.Instance.PlayBindAction( PlayerAction.idle );
 
 		await wait_water;
