@@ -21,7 +21,7 @@ public class InterphoneCounter : CacheBehaviour
 		// A count of zero would also satisfy the modulo test, so it is excluded.
 		if (mPushCount > 0)
 		{
-			return mPushCount % 5 == 0;
+			return mPushCount % cPushCountMany == 0;
 		}
 		return false;
 	}
