@@ -38,8 +38,7 @@ public class HoldableContainer : TouchCollectObjBase
         {
             AudioManager.gi().Play2dSe(mTouchSe);
         }
-        var bind = Player.Instance.StartBindWithOnetimeAnim(PlayerAction.action);
-		await bind;
+		await Player.Instance.StartBindWithOnetimeAnim(PlayerAction.action);
 		CollectAndNoReaction();
         Player.Instance.StartIdle();
 		mHoldable.gameObject.SetActive(true);

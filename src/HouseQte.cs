@@ -187,8 +187,7 @@ public class HouseQte : CacheBehaviour, IUseSm, IRiddle
             {
                 // The held object passed the Any check, so the index found here is one of the
                 // mQte1Holdables entries. That keeps the lookup in TaskDemo2 in range.
-                var key = KuuArray.IndexOf(mQte1Holdables, Player.Instance.GetHoldObj<HoldableObject>());
-                mQte1ClearItemIdx = key;
+                mQte1ClearItemIdx = KuuArray.IndexOf(mQte1Holdables, Player.Instance.GetHoldObj<HoldableObject>());
                 NextSm();
             }
         }
