@@ -188,9 +188,9 @@ public class Lamp : CacheBehaviour, IGate
 
             // Every entry must be non-null and the array itself must be assigned, because there is
             // no null check here.
-            foreach (var z in mOutAreaSyncEmissions)
+            foreach (var sync_emission in mOutAreaSyncEmissions)
             {
-                z.enabled = true;
+                sync_emission.enabled = true;
             }
         }
         else
@@ -201,9 +201,9 @@ public class Lamp : CacheBehaviour, IGate
             if (mLightCollider != null) mLightCollider.enabled = false;
             if (!mIsAlwaysEmission && mEmission) mEmission.gameObject.SetActive(false);
 
-            foreach (var z in mOutAreaSyncEmissions)
+            foreach (var sync_emission in mOutAreaSyncEmissions)
             {
-                z.enabled = false;
+                sync_emission.enabled = false;
             }
         }
     }

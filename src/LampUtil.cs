@@ -16,42 +16,42 @@ public static class LampUtil
             return false;
 
         // A one-slot buffer is enough, because only the presence of any overlap matters.
-        var o = new Collider2D[1];
+        var results = new Collider2D[1];
         //ライトと、スポットライトのレイヤーのみ
         var filter = new ContactFilter2D() {useTriggers = true};
         filter.SetLayerMask(cLayerMaskLampAll);
-        return (collider.OverlapCollider(filter , o) > 0);
+        return (collider.OverlapCollider(filter , results) > 0);
     }
 
     // Boxの座標と、Boxのサイズを元に、ライトに当たっているかどうかを判定
     static public bool CalcBoxIsInLamp(Vector3 position, Vector3 size)
     {
-        var o = new Collider2D[1];
+        var results = new Collider2D[1];
         //ライトと、スポットライトのレイヤーのみ
-        return Physics2D.OverlapBoxNonAlloc(position, size, 0.0f, o, cLayerMaskLampAll) > 0;
+        return Physics2D.OverlapBoxNonAlloc(position, size, 0.0f, results, cLayerMaskLampAll) > 0;
     }
 
     //指定レイヤーに当たっているかどうかを判定する 第一引数は配置位置、第二引数はサイズ
     static public bool CalcBoxHitCollision(Vector3 position, Vector3 size, int check_layer)
     {
-        var o = new Collider2D[1];
+        var results = new Collider2D[1];
 
         // Triggers are switched off only for this query and switched back on afterwards. The
         // ground layer is always checked along with the given layer.
         Physics2D.queriesHitTriggers = false;
         int hit_all_layer = (1 << check_layer) | cLayerMaskGround;
-        int c = Physics2D.OverlapBoxNonAlloc(position, size, 0.0f, o, hit_all_layer);
+        int hit_count = Physics2D.OverlapBoxNonAlloc(position, size, 0.0f, results, hit_all_layer);
         Physics2D.queriesHitTriggers = true;
 
-        return c > 0;
+        return hit_count > 0;
     }
 
     // 真っ暗状況に当たっているかどうかを判定　
     static public bool CalcBoxIsInBlackLight(Vector3 position, Vector3 size)
     {
-        var o = new Collider2D[1];
+        var results = new Collider2D[1];
         //ブラックライトに当たっているかどうか
-        return Physics2D.OverlapBoxNonAlloc(position, size, 0.0f, o, cLayerMaskBlackLightAll) > 0;
+        return Physics2D.OverlapBoxNonAlloc(position, size, 0.0f, results, cLayerMaskBlackLightAll) > 0;
     }
 
 }

@@ -48,8 +48,8 @@ public class LaundryBasket : TouchObjBase
 		// Picks the last threshold index whose cloth count is reached; e.g. thresholds {0,3,6}
 		// with 4 items selects index 1. The thresholds must be ascending and start low enough to
 		// match an empty basket.
-		int num = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int num2) => mContainHoldables.Count >= num2);
-		mSprite.sprite = mBasketSprites[num];
+		int spriteIndex = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int clothNum) => mContainHoldables.Count >= clothNum);
+		mSprite.sprite = mBasketSprites[spriteIndex];
 	}
 
 	protected override LockOnType GetLockOnType()
@@ -95,10 +95,10 @@ public class LaundryBasket : TouchObjBase
 		else if (mContainHoldables.Count > 0)
 		{
 			// Items are given back last-in, first-out.
-			HoldableObject holdableObject2 = mContainHoldables[mContainHoldables.Count - 1];
-			holdableObject2.gameObject.SetActive(value: true);
+			HoldableObject lastHoldable = mContainHoldables[mContainHoldables.Count - 1];
+			lastHoldable.gameObject.SetActive(value: true);
 			mContainHoldables.RemoveAt(mContainHoldables.Count - 1);
-			Player.Instance.HoldObj(holdableObject2);
+			Player.Instance.HoldObj(lastHoldable);
 			ApplyBasketSprite();
 			RefleshTween();
 		}
@@ -110,13 +110,13 @@ public class LaundryBasket : TouchObjBase
 
 	private void RefleshTween()
 	{
-		List<Renderer> list = new List<Renderer>();
-		list.Add(mRenderer);
-		foreach (HoldableObject mContainHoldable in mContainHoldables)
+		List<Renderer> renderers = new List<Renderer>();
+		renderers.Add(mRenderer);
+		foreach (HoldableObject holdable in mContainHoldables)
 		{
-			list.Add(mContainHoldable.GetRenderer());
+			renderers.Add(holdable.GetRenderer());
 		}
-		ResetTween(list.ToArray());
+		ResetTween(renderers.ToArray());
 	}
 
 	public bool IsEmpty()

@@ -17,8 +17,8 @@ public class LaundryClothPile : TouchObjBase
 
 	private void ApplySprite()
 	{
-		int num = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int num2) => mContainHoldables.Count >= num2);
-		mSprite.sprite = mPileSprites[num];
+		int spriteIndex = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int clothNum) => mContainHoldables.Count >= clothNum);
+		mSprite.sprite = mPileSprites[spriteIndex];
 	}
 
 	public override void DoTouchAction()
@@ -44,10 +44,10 @@ public class LaundryClothPile : TouchObjBase
 		}
 		if (mContainHoldables.Count > 0)
 		{
-			HoldableObject holdableObject2 = mContainHoldables[mContainHoldables.Count - 1];
-			holdableObject2.gameObject.SetActive(value: true);
+			HoldableObject lastHoldable = mContainHoldables[mContainHoldables.Count - 1];
+			lastHoldable.gameObject.SetActive(value: true);
 			mContainHoldables.RemoveAt(mContainHoldables.Count - 1);
-			Player.Instance.HoldObj(holdableObject2);
+			Player.Instance.HoldObj(lastHoldable);
 			// Taking the last piece destroys the pile object itself, while the animation await
 			// still completes.
 			if (mContainHoldables.Count <= 0)
@@ -86,9 +86,9 @@ public class LaundryClothPile : TouchObjBase
 		base.transform.localScale = Vector3.one;
 		base.transform.localRotation = Quaternion.identity;
 		mContainHoldables = pile_clothings;
-		foreach (HoldableObject mContainHoldable in mContainHoldables)
+		foreach (HoldableObject holdable in mContainHoldables)
 		{
-			mContainHoldable.OnStock(base.transform, Vector3.zero);
+			holdable.OnStock(base.transform, Vector3.zero);
 		}
 		ApplySprite();
 	}

@@ -97,12 +97,12 @@ public class LaundrySortTray : TouchObjBase
 
 	private void RefleshTween()
 	{
-		List<Renderer> list = new List<Renderer>();
-		list.Add(mRenderer);
-		foreach (HoldableObject mTrayClothing in mTrayClothings)
+		List<Renderer> renderers = new List<Renderer>();
+		renderers.Add(mRenderer);
+		foreach (HoldableObject clothing in mTrayClothings)
 		{
-			list.Add(mTrayClothing.GetRenderer());
+			renderers.Add(clothing.GetRenderer());
 		}
-		ResetTween(list.ToArray());
+		ResetTween(renderers.ToArray());
 	}
 }

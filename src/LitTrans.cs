@@ -14,10 +14,10 @@ public static class LitTrans
         }
         else
         {
-            var v = trans.position - move_p.transform.position;
+            var offset = trans.position - move_p.transform.position;
             // The offset from the MovePerspective object is kept, but it is re-based on the
             // unmoved origin.
-            return move_p.GetOriginalPosition() + v;
+            return move_p.GetOriginalPosition() + offset;
         }
 
     }

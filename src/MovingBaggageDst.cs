@@ -75,9 +75,9 @@ public class MovingBaggageDst : TouchObjBase
 		{
 			PlaySeUse();
 			Player.Instance.PlayAnimActionFront();
-			MovingBaggage movingBaggage2 = mBaggages[mBaggages.Count - 1];
-			movingBaggage2.gameObject.SetActive(value: true);
-			Player.Instance.HoldObj(movingBaggage2);
+			MovingBaggage lastBaggage = mBaggages[mBaggages.Count - 1];
+			lastBaggage.gameObject.SetActive(value: true);
+			Player.Instance.HoldObj(lastBaggage);
 			mBaggages.RemoveAt(mBaggages.Count - 1);
 		}
 		else

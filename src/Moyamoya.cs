@@ -80,9 +80,9 @@ public class Moyamoya : GateBase
         gameObject.SetActive(true);
         foreach (var sprite in mCoverSprites)
         {
-            Color temp = sprite.color;
-            temp.a = 1f;
-            sprite.color = temp;
+            Color color = sprite.color;
+            color.a = 1f;
+            sprite.color = color;
         }
         foreach (var col in mCoveredColliders)
         {
@@ -121,13 +121,13 @@ public class Moyamoya : GateBase
         const float c_screen_up_time = 3.0f;
         await Task.ForNrm(c_screen_up_time, delegate (float rate)
         {
-            Color temp;
+            Color color;
             foreach(var sprite  in mCoverSprites)
             {
-                temp = sprite.color;
+                color = sprite.color;
                 // Alpha falls linearly, e.g. rate 0.25 gives 0.75.
-                temp.a = 1f - rate;
-                sprite.color = temp;
+                color.a = 1f - rate;
+                sprite.color = color;
             }
         });
         OpenNoReaction();

@@ -45,18 +45,18 @@ public class MuseumEscalator : TouchObjBase, IAreaInObj, IAreaOutObj, IGate
     public override void DoTouchAction()
     {
         PlaySeTouch();
-        IAreaInObj dist;
+        IAreaInObj destination;
         // The debug-clear input forces the real destination even while closed.
         if (IsOpen() || Util.IsInputDebugClear())
         {
-            dist = mLinkToCache as IAreaInObj;
+            destination = mLinkToCache as IAreaInObj;
         }
         else
         {
-            dist = mLinkToCacheFake as IAreaInObj;
+            destination = mLinkToCacheFake as IAreaInObj;
             (mLinkToCacheFake as DepthHole).mLinkToCache = this;
         }
-        SingletonMonoBehaviour<GameScene>.Instance.ChangeStageArea(dist, AreaChangeAnim.Turn, true);
+        SingletonMonoBehaviour<GameScene>.Instance.ChangeStageArea(destination, AreaChangeAnim.Turn, true);
     }
 
     public AreaInInfo GetAreaInInfo()
