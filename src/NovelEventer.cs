@@ -156,9 +156,9 @@ public class NovelEventer : NovelEventerBase
 
 	async	UniTask DoWipe(Dictionary<string,string> attr)
 		{
-		KuuDebug.Warning(attr.TryGetValue("close", out string str), this, "cannot find obj arg");
+		KuuDebug.Warning(attr.TryGetValue("close", out string close_str), this, "cannot find obj arg");
 		// Only the exact string "true" closes the wipe. A missing key or any other value opens it.
-		bool	is_close = (str == "true");
+		bool	is_close = (close_str == "true");
 		float	time = -1;
 		KuuDic.TryGetValueT<float>(ref time, attr, "time");
 		FadeEffect	fade = GameUiPanel.gi().GetDemoWipe();
@@ -174,8 +174,8 @@ public class NovelEventer : NovelEventerBase
 
 	async	UniTask DoShowStill(Dictionary<string,string> attr)
 		{
-		string str = "";
-		KuuDic.TryGetValueT<string>(ref str, attr, "name");
+		string still_name = "";
+		KuuDic.TryGetValueT<string>(ref still_name, attr, "name");
 
 		StillCtrl ctrl = GameUiPanel.gi().GetStillCtrl();
 
@@ -183,22 +183,22 @@ public class NovelEventer : NovelEventerBase
 		// show transition starts on the new picture.
 		if(ctrl.IsVisible())
 			{
-			await ctrl.ChangeStillImage(str);
+			await ctrl.ChangeStillImage(still_name);
 			}
 		else
 			{
-			ctrl.SetStillImage(str);
+			ctrl.SetStillImage(still_name);
 			await ctrl.Show();
 			}
 		}
 
 	UniTask DoShowStillNow(Dictionary<string,string> attr)
 		{
-		string str = "";
-		KuuDic.TryGetValueT<string>(ref str, attr, "name");
+		string still_name = "";
+		KuuDic.TryGetValueT<string>(ref still_name, attr, "name");
 
 		StillCtrl ctrl = GameUiPanel.gi().GetStillCtrl();
-		ctrl.SetStillImage(str);
+		ctrl.SetStillImage(still_name);
 		// Shows the still immediately, without the show transition used by "showstill".
 		ctrl.ShowNow();
 		return UniTask.CompletedTask;
@@ -247,13 +247,13 @@ public class NovelEventer : NovelEventerBase
 	public async UniTask DoChangeSkin(Dictionary<string,string> attr)
 		{
 		RequireKeys(DoPlayAnim, attr, new string[] { "obj", "skinname" });
-		string	anim_name = null;
-		KuuDic.GetValue(ref anim_name, attr, "skinname");
+		string	skin_name = null;
+		KuuDic.GetValue(ref skin_name, attr, "skinname");
 		GhostBase ghost = GetNovelObjByKey<GhostBase>(attr, "obj");
 
 		if(ghost != null)
 			{
-			ghost.ChangeAnimSkin(anim_name);
+			ghost.ChangeAnimSkin(skin_name);
 			}
 		}
 	public async UniTask DoClearSkin(Dictionary<string,string> attr)
@@ -378,10 +378,10 @@ public class NovelEventer : NovelEventerBase
 		//そうで無い場合は、その荒を動かすようにしてほしい
 		if(attr.TryGetValue("view", out string attrview))
 			{
-			int	intobj = 0;
-			if (int.TryParse(attrview, out intobj) == true)
+			int	view_index = 0;
+			if (int.TryParse(attrview, out view_index) == true)
 				{
-				SingletonMonoBehaviour<GameScene>.Instance.SetTalkBalloonPos(pos_row, offset_x, pos_x, intobj);
+				SingletonMonoBehaviour<GameScene>.Instance.SetTalkBalloonPos(pos_row, offset_x, pos_x, view_index);
 				}
 			else if (attrview == "all")
 				{
@@ -574,23 +574,23 @@ public class NovelEventer : NovelEventerBase
 		{
 		// The held object is taken from the player before being hidden. When nothing is held,
 		// nothing happens.
-		HoldableObject	obj = Player.Instance.StealHoldObj();
-		if(obj != null)
+		HoldableObject	held_obj = Player.Instance.StealHoldObj();
+		if(held_obj != null)
 			{
-			obj.gameObject.SetActive(false);
+			held_obj.gameObject.SetActive(false);
 			}
 		return UniTask.CompletedTask;
 		}
 	UniTask	DoHoldObj(Dictionary<string,string> attr)
 		{
-		HoldableObject		obj = GetNovelObjByKey<HoldableObject>(attr, "obj");
-		Player.Instance.HoldObj(obj);
+		HoldableObject		hold_obj = GetNovelObjByKey<HoldableObject>(attr, "obj");
+		Player.Instance.HoldObj(hold_obj);
 		return	UniTask.CompletedTask;
 		}
 	async UniTask DoSpacesuitPhoto(Dictionary<string,string> attr)
 		{
-		Spacesuit	obj = GetNovelObjByKey<Spacesuit>(attr, "obj");
-		await obj.ClimbStairTakePhotoGetOffStair();
+		Spacesuit	spacesuit = GetNovelObjByKey<Spacesuit>(attr, "obj");
+		await spacesuit.ClimbStairTakePhotoGetOffStair();
 		}
 	// スキンをノーマルに戻します
 	UniTask DoChangeSkinToNormal(Dictionary<string,string> attr)
@@ -722,8 +722,8 @@ public class NovelEventer : NovelEventerBase
 	public async UniTask	DoChangeAreaMeetingMoveGuide(Dictionary<string,string> attr)
 		{
 		RequireKeys(DoChangeAreaMeetingMoveGuide, attr, new string[] { "obj" });
-		GhostMeetingMove	obj = GetNovelObjByKey<GhostMeetingMove>(attr, "obj");
-		await obj.ChangeAreaInDemo();
+		GhostMeetingMove	ghost = GetNovelObjByKey<GhostMeetingMove>(attr, "obj");
+		await ghost.ChangeAreaInDemo();
 		}
 	public async UniTask	DoDustAreaCleanAll(Dictionary<string,string> attr)
 		{
@@ -751,11 +751,11 @@ public class NovelEventer : NovelEventerBase
 	public UniTask	DoChangeDramaLampColor(Dictionary<string,string> attr)
 		{
 		RequireKeys(DoLampHide, attr, new string[] { "obj" });
-		DramaLamp	obj = GetNovelObjByKey<DramaLamp>(attr, "obj");
+		DramaLamp	lamp = GetNovelObjByKey<DramaLamp>(attr, "obj");
 		// Without "color", the lamp uses "normal".
 		string		color = "normal";
 		KuuDic.TryGetValueT<string>(ref color, attr, "color");
-		obj.ChangeColorByName(color);
+		lamp.ChangeColorByName(color);
 		return	UniTask.CompletedTask;
 		}
 	public UniTask	DoHideTwinkleAll(Dictionary<string,string> attr)
@@ -899,12 +899,12 @@ public class NovelEventer : NovelEventerBase
 	public async UniTask	DoPlayBgmWithFadeout(Dictionary<string,string> attr)
 		{
 		KuuNovel.RequireKeysCom<UniTask>(DoPlayBgmWithFadeout, attr, new string[] { "name" });
-		string	str = "";
-		KuuDic.GetValue(ref str, attr, "name");
+		string	bgm_name = "";
+		KuuDic.GetValue(ref bgm_name, attr, "name");
 
 		float	time = -1;
-		KuuNovel.Assert(!string.IsNullOrEmpty(str), "name[{0}] is not registered for bgm name", str);
-		BgmList	bgm = KuuEnum.Parse<BgmList>(str);
+		KuuNovel.Assert(!string.IsNullOrEmpty(bgm_name), "name[{0}] is not registered for bgm name", bgm_name);
+		BgmList	bgm = KuuEnum.Parse<BgmList>(bgm_name);
 		// Waits for any fade-out to finish before the new track starts.
 		await AudioManager.gi().FadeoutBgmIfNeed(bgm);	// 名前がつけられているのでまだマッチング検査はできていない
 		AudioManager.gi().PlayBgm(bgm, time, false);
@@ -912,11 +912,11 @@ public class NovelEventer : NovelEventerBase
 	public async UniTask	DoPlayBgmWithFadein(Dictionary<string,string> attr)
 		{
 		KuuNovel.RequireKeysCom<UniTask>(DoPlayBgmWithFadein, attr, new string[] { "name" });
-		string	str = "";
-		KuuDic.GetValue(ref str, attr, "name");
+		string	bgm_name = "";
+		KuuDic.GetValue(ref bgm_name, attr, "name");
 
-		KuuNovel.Assert(!string.IsNullOrEmpty(str), "name[{0}] is not registered for bgm name", str);
-		BgmList	bgm = KuuEnum.Parse<BgmList>(str);
+		KuuNovel.Assert(!string.IsNullOrEmpty(bgm_name), "name[{0}] is not registered for bgm name", bgm_name);
+		BgmList	bgm = KuuEnum.Parse<BgmList>(bgm_name);
 
 		// The BGM starts at volume 0 and rises to "volume" (default 1) over "time" (default 1
 		// second). For example, with volume=0.8 and time=2, the volume is 0.4 after one second.
