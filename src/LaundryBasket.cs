@@ -86,7 +86,7 @@ public class LaundryBasket : TouchObjBase
 			mContainHoldables.Add(holdableObject);
 			// Each stocked item sits 4 units higher and slightly nearer the camera than the
 			// previous, so later items layer on top.
-			holdableObject.OnStock(base.transform, new Vector3(0f, 4f * (float)mContainHoldables.Count, 0.5f + -0.01f * (float)mContainHoldables.Count));
+			holdableObject.OnStock(base.transform, new Vector3(0f, 4f * mContainHoldables.Count, 0.5f + -0.01f * mContainHoldables.Count));
 			holdableObject.gameObject.SetActive(value: false);
 			NoCollectReaction();
 			ApplyBasketSprite();

@@ -34,7 +34,7 @@ public class LaundryClothPile : TouchObjBase
 			// The bind is held until the sprite and tween are updated, then released at the end.
 			HoldableObject holdableObject = Player.Instance.StealHoldObj();
 			mContainHoldables.Add(holdableObject);
-			holdableObject.OnStock(base.transform, new Vector3(0f, 4f * (float)mContainHoldables.Count, 0.5f + -0.01f * (float)mContainHoldables.Count));
+			holdableObject.OnStock(base.transform, new Vector3(0f, 4f * mContainHoldables.Count, 0.5f + -0.01f * mContainHoldables.Count));
 			holdableObject.gameObject.SetActive(value: false);
 			NoCollectReaction();
 			ApplySprite();

@@ -73,7 +73,7 @@ public class LaundrySortTray : TouchObjBase
 					Player.Instance.PlayAnimAction();
 					// Items stack 3 units apart, each slightly nearer the camera than the previous
 					// one.
-					holdableObject.OnStock(base.transform, new UnityEngine.Vector3(0f, 3f * (float)mTrayClothings.Count, 0.5f + -0.01f * (float)mTrayClothings.Count));
+					holdableObject.OnStock(base.transform, new UnityEngine.Vector3(0f, 3f * mTrayClothings.Count, 0.5f + -0.01f * mTrayClothings.Count));
 					(holdableObject as Clothing).FoldAndPutIn();
 					NoCollectReaction();
 					RefleshTween();

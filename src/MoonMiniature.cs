@@ -37,7 +37,7 @@ public class MoonMiniature : TouchCollectObjBase
 		KuuTrans.RecursiveProcess(root, delegate(Transform trans)
 		{
 			ShiftedLight shiftedLight = KuuComp.TryGet<ShiftedLight>(this, trans);
-			if ((bool)shiftedLight)
+			if (shiftedLight)
 			{
 				if (StageArea.FindInParent(shiftedLight) == self_area)
 				{

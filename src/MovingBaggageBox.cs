@@ -55,7 +55,7 @@ public class MovingBaggageBox : TouchObjBase, IRiddle, IUseStartDemo
 	public override bool InitCache()
 	{
 		base.InitCache();
-		mBaggagesAll = KuuComp.FindAllInDescendants<MovingBaggage>((Component)this);
+		mBaggagesAll = KuuComp.FindAllInDescendants<MovingBaggage>(this);
 		return true;
 	}
 
