@@ -82,8 +82,7 @@ public class MoonMiniature : TouchCollectObjBase
 		{
 			mShiftedLightSameArea.ToggleToANow();
 		}
-		ShiftedLight[] array = mShiftedLights;
-		foreach (ShiftedLight shiftedLight in array)
+		foreach (ShiftedLight shiftedLight in mShiftedLights)
 		{
 			if (mIsLampB)
 			{
@@ -145,8 +144,7 @@ public class MoonMiniature : TouchCollectObjBase
 			mAnim.speed = 1f;
 			mShiftedLightSameArea.ToggleToB(0.7f).Forget();
 		}
-		ShiftedLight[] array = mShiftedLights;
-		foreach (ShiftedLight shiftedLight in array)
+		foreach (ShiftedLight shiftedLight in mShiftedLights)
 		{
 			if (mIsLampB)
 			{

@@ -131,8 +131,7 @@ public class MovingBaggageBox : TouchObjBase, IRiddle, IUseStartDemo
 		await mDeadDemo.StartDemo(NovelViewType.Balloon);
 		mBed.EnableUse();
 		Player.Instance.EnableDeadingWalkSlow();
-		ActionObjBase[] array = mDeadDisableObjs;
-		foreach (ActionObjBase actionObjBase in array)
+		foreach (ActionObjBase actionObjBase in mDeadDisableObjs)
 		{
 			actionObjBase.enabled = false;
 		}
@@ -148,10 +147,7 @@ public class MovingBaggageBox : TouchObjBase, IRiddle, IUseStartDemo
 	private async UniTask GetBaggage()
 	{
 		await Player.Instance.StartBindWithOnetimeAnim(PlayerAction.action);
-		List<MovingBaggage> list = mBaggages;
-		MovingBaggage movingBaggage;
-		int index = list.Count - 1;
-		movingBaggage = list[index];
+		MovingBaggage movingBaggage = mBaggages[mBaggages.Count - 1];
 		movingBaggage.gameObject.SetActive(value: true);
 		Player.Instance.StartIdle();
 		Player.Instance.HoldObj(movingBaggage);
