@@ -43,8 +43,8 @@ public class LaundrySortTray : TouchObjBase
 
 	private bool IsClothingAcceptable(Clothing clothing)
 	{
-		// Category 0 clothing fits any tray; other clothing must match this tray's category.
-		if (clothing.GetCategory() != 0)
+		// Clothing of category Any fits any tray; other clothing must match this tray's category.
+		if (clothing.GetCategory() != eClothCategory.Any)
 		{
 			return clothing.GetCategory() == mCategoryEnum;
 		}

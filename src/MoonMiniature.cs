@@ -135,14 +135,14 @@ public class MoonMiniature : TouchCollectObjBase
 		{
 			mAnim.Play("MoveLtoR");
 			mAnim.speed = 1f;
-			// The same-area light fades over 0.7s to match cTimeAnim; the others switch at once.
-			mShiftedLightSameArea.ToggleToA(0.7f).Forget();
+			// The same-area light fades over cTimeAnim, like the animation; the others switch at once.
+			mShiftedLightSameArea.ToggleToA(cTimeAnim).Forget();
 		}
 		else
 		{
 			mAnim.Play("MoveRtoL");
 			mAnim.speed = 1f;
-			mShiftedLightSameArea.ToggleToB(0.7f).Forget();
+			mShiftedLightSameArea.ToggleToB(cTimeAnim).Forget();
 		}
 		foreach (ShiftedLight shiftedLight in mShiftedLights)
 		{
