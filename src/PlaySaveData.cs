@@ -265,10 +265,10 @@ public class PlaySaveData
         // invalid or empty names count as satisfied.
         if(IsClearLevel(chapter_info.mPlaySaveDataInfo.mClearLevelMax))
         {
-            bool hoge = !StageInfo.IsValidProgress(chapter_info.mProgressName1) || IsDoneProgress(chapter_info.mProgressName1);
-            bool hoge2 = !StageInfo.IsValidProgress(chapter_info.mProgressName2) || IsDoneProgress(chapter_info.mProgressName2);
-            bool hoge3 = !StageInfo.IsValidProgress(chapter_info.mProgressName3) || IsDoneProgress(chapter_info.mProgressName3);
-            if (hoge && hoge2 && hoge3)
+            bool is_done_progress1 = !StageInfo.IsValidProgress(chapter_info.mProgressName1) || IsDoneProgress(chapter_info.mProgressName1);
+            bool is_done_progress2 = !StageInfo.IsValidProgress(chapter_info.mProgressName2) || IsDoneProgress(chapter_info.mProgressName2);
+            bool is_done_progress3 = !StageInfo.IsValidProgress(chapter_info.mProgressName3) || IsDoneProgress(chapter_info.mProgressName3);
+            if (is_done_progress1 && is_done_progress2 && is_done_progress3)
             {
                 return true;
             }

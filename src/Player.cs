@@ -876,19 +876,19 @@ public class Player : CacheBehaviour, IUseSm, ICameraTarget, ICharacterActor, IT
     // --------------------
     public void ActionUnGrabObj()
     {
-		HoldableObject go = null;
-		mGrabObject.OnUnGrab(ref go);
+		HoldableObject next_hold = null;
+		mGrabObject.OnUnGrab(ref next_hold);
         mGrabObject = null;
-        // The grab froze X; it is released here. go is set by OnUnGrab when the grab hands back
+        // The grab froze X; it is released here. next_hold is set by OnUnGrab when the grab hands back
         // something to hold.
         mRigidbody.constraints &= ~RigidbodyConstraints2D.FreezePositionX;
-        if (go == null) {
+        if (next_hold == null) {
 			AudioManager.gi().Play2dSe("touch");
             mHoldItemState = PlayerHoldItem.none;
             Sm.Set(this, ExeIdle);
         } else {
 			AudioManager.gi().Play2dSe("touch");
-			TaskHoldObj(go).Forget ();
+			TaskHoldObj(next_hold).Forget ();
         }
     }
 
@@ -911,18 +911,18 @@ public class Player : CacheBehaviour, IUseSm, ICameraTarget, ICharacterActor, IT
     void RefleshTarget()
     {
 		// Only lock-on capable objects count, each replaced by its lock proxy.
-		var NearStageObjects = mFindArea.NearStageObjects.Where(obj =>{
+		var lockCandidates = mFindArea.NearStageObjects.Where(obj =>{
             return obj.CanLockOn();
         }).ToList().ConvertAll((x)=>x.TryGetLockProxy());
 		if(IsHoldObj<Umbrella>() && ((Umbrella)mHoldingObject).IsTouchBaggage())
         {
-			NearStageObjects.Add(((Umbrella)mHoldingObject).GetBaggage());
+			lockCandidates.Add(((Umbrella)mHoldingObject).GetBaggage());
 		}
 
-        ActionObjBase target = NearStageObjects.Count switch {//Linqで書いてたらすげぇ不格好だったのでこっち採用
+        ActionObjBase target = lockCandidates.Count switch {//Linqで書いてたらすげぇ不格好だったのでこっち採用
             0 => null,
-            1 => NearStageObjects[0],
-            _ => NearStageObjects.OrderBy(obj => {
+            1 => lockCandidates[0],
+            _ => lockCandidates.OrderBy(obj => {
                 var objPos = obj.GetCenterPos();
                 float margin = cUnholdMarginX * (IsDirectionRight() ? 1f : -1f);
                 var playerBoundsPos = new Vector2(mCollider.bounds.center.x + margin, mCollider.bounds.center.y);
@@ -1037,20 +1037,20 @@ public class Player : CacheBehaviour, IUseSm, ICameraTarget, ICharacterActor, IT
         if (!StageLayer.IsNextInRange(currentStageLayer, isFront)) {
             return false;
         }
-        StageLayer nextStageLayer = StageLayer.GetNextLayer(currentStageLayer, isFront);
-        if (!SingletonMonoBehaviour<GameScene>.Instance.CurrentStageArea.IsCanMoveToLayer(nextStageLayer)) {
+        StageLayer next_stage_layer = StageLayer.GetNextLayer(currentStageLayer, isFront);
+        if (!SingletonMonoBehaviour<GameScene>.Instance.CurrentStageArea.IsCanMoveToLayer(next_stage_layer)) {
             return false;
         }
 
         float offset_x = mCollider.bounds.min.x;
         // Probe line at the foot height mapped onto the next layer, 10 units up, across the
         // collider width.
-        float offset_y = mCollider.bounds.min.y - (transform.position.y - nextStageLayer.Y) + 10f;
+        float offset_y = mCollider.bounds.min.y - (transform.position.y - next_stage_layer.Y) + 10f;
 
         var block = Util.LineCastCollision(
             new Vector2(offset_x, offset_y),
             new Vector2(offset_x + mCollider.bounds.size.x, offset_y),
-            1 << nextStageLayer.Layer | 1 << LayerMask.NameToLayer("Default"),
+            1 << next_stage_layer.Layer | 1 << LayerMask.NameToLayer("Default"),
             true
         );
         if (block.collider != null) {
