@@ -30,9 +30,9 @@ public class RotateSprite : CacheBehaviour
 
     private void Update()
     {
-        var aa = mAngle + mAngleOffset;
+        var total_angle = mAngle + mAngleOffset;
         //範囲を何巡したか
-        var root = mIsRepeatRotate ? Mathf.FloorToInt(aa / mAngleRange) : 0;
+        var root = mIsRepeatRotate ? Mathf.FloorToInt(total_angle / mAngleRange) : 0;
         var really_angle = mAngleRange * root;
 
 
@@ -54,9 +54,9 @@ public class RotateSprite : CacheBehaviour
 
         //今示すべき画像の配列番号を取得
         var sprite_itr = mIsRepeatRotate ?
-            Mathf.FloorToInt(SoldanexMath.Mod(aa, mAngleRange) / sprite_range)
+            Mathf.FloorToInt(SoldanexMath.Mod(total_angle, mAngleRange) / sprite_range)
             //画像の配列の外参照を防ぐ
-            : Mathf.Clamp(Mathf.FloorToInt(aa / sprite_range), 0, sprite_length - 1);
+            : Mathf.Clamp(Mathf.FloorToInt(total_angle / sprite_range), 0, sprite_length - 1);
 
 
         mSp.sprite = mSprites[sprite_itr];

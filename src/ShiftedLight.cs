@@ -40,7 +40,7 @@ public class ShiftedLight : CacheBehaviour
     {
         // 0 is this object's position and 1 is PositionB; both ends are re-read each frame, so a
         // moving anchor is followed.
-        var lerped_transform = Vector3.Lerp(transform.position, mPositionB.position, mLerpRate);
+        var lerped_position = Vector3.Lerp(transform.position, mPositionB.position, mLerpRate);
 
         //マスクごとに描写分ける
         var mask_sprite = mMaskType switch
@@ -59,7 +59,7 @@ public class ShiftedLight : CacheBehaviour
 
         //光の筒
         Shader.SetGlobalTexture("_ShiftedLightTexture", mSprite.texture);
-        Shader.SetGlobalVector("_ShiftedLightPosition", lerped_transform);
+        Shader.SetGlobalVector("_ShiftedLightPosition", lerped_position);
         Shader.SetGlobalVector("_ShiftedLightSize", mSprite.bounds.size);
         Shader.SetGlobalColor("_ShiftedLightColor", mColor);
 

@@ -49,9 +49,9 @@ public class ShowerHead : HoldableObject
 		// The wire is only redrawn while the player holds this head.
 		if (Player.Instance.IsHoldObj((HoldableObject)this))
 		{
-			var start_local = mParent.GetBaseAnchor();
+			var start_global = mParent.GetBaseAnchor();
 			var end_global = transform.TransformPoint(mHoseNeckAnchor);
-			mWireCtrl.UpdateWire(start_local, end_global);
+			mWireCtrl.UpdateWire(start_global, end_global);
 		}
 	}
 

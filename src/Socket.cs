@@ -91,9 +91,9 @@ public class Socket : TouchObjBase
 		if (mConnectedCode != null)
 		{
 			// SocketCode内で削除しない
-			var connectedSocket = mConnectedCode;
+			var connectedCode = mConnectedCode;
 			mConnectedCode.Disconnect(this);
-			connectedSocket.TakeHead();
+			connectedCode.TakeHead();
 		}
 		else if (Player.Instance.IsHoldObj<SocketCodeHead>())
 		{

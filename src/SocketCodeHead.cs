@@ -35,10 +35,10 @@ public class SocketCodeHead : HoldableObject
 		if( Player.Instance.IsHoldObj((HoldableObject)this) )
 		{
 			// The wire order is head first, then the socket anchor, the reverse of ShowerHead.
-			var local_head = transform.TransformPoint( mNeckAnchor );
+			var global_head = transform.TransformPoint( mNeckAnchor );
 			var global_end = mParent.GetBaseAnchor();
 
-			mWireCtrl.UpdateWire( local_head, global_end );
+			mWireCtrl.UpdateWire( global_head, global_end );
 		}
 	}
 
