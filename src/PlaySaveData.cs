@@ -166,7 +166,7 @@ public class PlaySaveData
 
     public void Dump()
     {
-        Debug.Log((object) this.mProgressFlags.Count);
+        Debug.Log(this.mProgressFlags.Count);
     }
 
     public bool IsEmpty()

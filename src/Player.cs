@@ -1013,7 +1013,7 @@ public class Player : CacheBehaviour, IUseSm, ICameraTarget, ICharacterActor, IT
         int play_num = 3;
         await SoldanexTime.Wait(cAccelTimeWalk);
         for (int i = 0; i < play_num; i++){
-            PlayStepSe(area_se, 0.9f - (float)i / (float)play_num);
+            PlayStepSe(area_se, 0.9f - (float)i / play_num);
             await SoldanexTime.Wait(is_hurry_walk ? 0.25f : 0.28f);
         }
     }

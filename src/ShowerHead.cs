@@ -47,7 +47,7 @@ public class ShowerHead : HoldableObject
 		base.Update();
 
 		// The wire is only redrawn while the player holds this head.
-		if (Player.Instance.IsHoldObj((HoldableObject)this))
+		if (Player.Instance.IsHoldObj(this))
 		{
 			var start_global = mParent.GetBaseAnchor();
 			var end_global = transform.TransformPoint(mHoseNeckAnchor);

@@ -32,7 +32,7 @@ public class SocketCodeHead : HoldableObject
 	{
 		base.Update();
 
-		if( Player.Instance.IsHoldObj((HoldableObject)this) )
+		if( Player.Instance.IsHoldObj(this) )
 		{
 			// The wire order is head first, then the socket anchor, the reverse of ShowerHead.
 			var global_head = transform.TransformPoint( mNeckAnchor );
