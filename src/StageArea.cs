@@ -58,8 +58,8 @@ public class StageArea : CacheBehaviour {
     public void PlayAreaBgm() {
         // -1 is the "not parsed" sentinel; any name that is not a BgmList value stops the BGM
         // instead of playing.
-        BgmList list = KuuEnum.Parse(this.mAreaBgm, (BgmList)(-1));
-        if((int)list != -1) {
+        BgmList eAreaBgm = KuuEnum.Parse(this.mAreaBgm, (BgmList)(-1));
+        if((int)eAreaBgm != -1) {
             AudioManager.gi().PlaySimpleLoopBgm(this.mAreaBgm, -1f, false);
             return;
         }
@@ -147,8 +147,8 @@ public class StageArea : CacheBehaviour {
             }
         }, true);
 
-        foreach(var item in this.mAreaGhosts) {
-            item.Init();
+        foreach(var ghost in this.mAreaGhosts) {
+            ghost.Init();
         }
 
         KuuTrans.RecursiveProcess(this.transform, (trans) => {

@@ -105,11 +105,11 @@ public class StandPlatform : CacheBehaviour
 	void OnDrawGizmos()
 	{
 		Gizmos.color = Color.blue;
-		Bounds b = new Bounds(Vector3.up * mLandLocalPos.y, Vector3.right * mPlatformLength);
-		KuuGizmos.DrawLocalBounds(transform, b);
+		Bounds platform_bounds = new Bounds(Vector3.up * mLandLocalPos.y, Vector3.right * mPlatformLength);
+		KuuGizmos.DrawLocalBounds(transform, platform_bounds);
 		Gizmos.color = Color.red;
-		Bounds b2 = new Bounds(Vector3.up * mLandLocalPos.y, Vector3.right * mPlatformLandLength);
-		KuuGizmos.DrawLocalBounds(transform, b2);
+		Bounds land_bounds = new Bounds(Vector3.up * mLandLocalPos.y, Vector3.right * mPlatformLandLength);
+		KuuGizmos.DrawLocalBounds(transform, land_bounds);
 		KuuGizmos.DrawLocalWireSphere(transform, mLandLocalPos, 2f);
 	}
 

@@ -58,11 +58,11 @@ public class StatsSaveData
         if (!area_dictionary.ContainsKey(area_name))
         {
             // First enter time is set only on the first visit and never updated.
-            var hoge = new StatsArea 
+            var new_stats_area = new StatsArea 
             {
                 mFirstEnterTime = record_area.mEnterTime
             };
-            area_dictionary.Add(area_name, hoge);
+            area_dictionary.Add(area_name, new_stats_area);
         }
         var stats_area = area_dictionary[area_name];
         // Names are stored in the entry itself so the flattened array can rebuild the nested
@@ -146,13 +146,13 @@ public class StatsSaveData
     [System.Runtime.Serialization.OnSerializing]
     private void OnSerializing(System.Runtime.Serialization.StreamingContext context)
     {
-        var list = new List<StatsArea>();
+        var stats_areas = new List<StatsArea>();
         foreach (var area_dictionary in this.mStatsAreaDictionary.Values)
         foreach (var stats_area in area_dictionary.Values)
         {
-            list.Add(stats_area);
+            stats_areas.Add(stats_area);
         }
-        this.mStatsAreaArray =  list.ToArray();
+        this.mStatsAreaArray =  stats_areas.ToArray();
     }
 
     [System.Runtime.Serialization.OnSerialized]

@@ -60,14 +60,14 @@ public sealed class StillMessageView : KuuTMPNovelMessageView, IKuuNovelMessageS
     /// <returns>ページテクスチャの座標。</returns>
     private Vector2 CalcPageTexturePos(string message)
     {
-        var text = mLabel.text;
+        var original_text = mLabel.text;
         // A zero-width space keeps the measured height at one line when the message is empty.
         mLabel.text = string.IsNullOrEmpty(message) ? "\u200B" : message;
         // The offset is negative, so the indicator sits 100 below the text. For example, a height
         // of 80 gives y = -180.
         var y = mLabel.preferredHeight * -1.0f + cPageTextureYOffset;
         // The shown text is restored after measuring.
-        mLabel.text = text;
+        mLabel.text = original_text;
         return new Vector2((PageIndicator as RectTransform).anchoredPosition.x, y);
     }
 

@@ -141,7 +141,7 @@ public sealed class TalkBalloon : KuuTMPNovelMessageView, IKuuNovelMessageSoundV
     /// <param name="label_pos">ラベルの座標を格納します。</param>
     private void CalcBalloonPosSize(out Vector3 tip_pos, out Vector2 fill_size, out Vector3 fill_pos, out Vector3 label_pos, string message)
     {
-        var text = mLabel.text;
+        var original_text = mLabel.text;
         // A zero-width space keeps an empty message at one line's height, so the balloon never
         // collapses.
         mLabel.text = string.IsNullOrEmpty(message) ? "\u200B" : message;
@@ -150,7 +150,7 @@ public sealed class TalkBalloon : KuuTMPNovelMessageView, IKuuNovelMessageSoundV
         // This is the width left over beyond the tip margin of 25 per side, never negative.
         var wd = Mathf.Max(0, width - cWidthTipPadding * 2);
         var height = mLabel.preferredHeight + cHeightPaddingSum;
-        mLabel.text = text;
+        mLabel.text = original_text;
         tip_pos = new Vector3(mOffsetX, mRow * mRowHeight);
         fill_size = new Vector2(width, height);
         // The fill is centred on the tip, then slid by the leftover width according to the tip
@@ -165,8 +165,8 @@ public sealed class TalkBalloon : KuuTMPNovelMessageView, IKuuNovelMessageSoundV
     /// <param name="message">表示するメッセージ。</param>
     private void RefleshBalloonPosSize(string message)
     {
-        CalcBalloonPosSize(out var tip_scale, out var fill_size, out var fill_pos, out var label_pos, message);
-        mTip.transform.localPosition = tip_scale;
+        CalcBalloonPosSize(out var tip_pos, out var fill_size, out var fill_pos, out var label_pos, message);
+        mTip.transform.localPosition = tip_pos;
         mFill.rectTransform.sizeDelta = fill_size;
         mFill.transform.localPosition = fill_pos;
         mLabel.transform.localPosition = label_pos;

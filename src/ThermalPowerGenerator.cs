@@ -48,10 +48,10 @@ public class ThermalPowerGenerator : GeneratorBase
 		if( !SingletonMonoBehaviour<GameScene>.Instance.IsPlayable() ) return;
 		// Cycle position over a 9 second period: the first 5 seconds are the low demand phase, the
 		// remaining 4 the high phase.
-		float time_0 = KuuMath.Mod( mTime, ( cLowTime + cHighTime ) );
+		float cycle_time = KuuMath.Mod( mTime, ( cLowTime + cHighTime ) );
 		float power = 0.0f;
 		float demand_target;
-		if( time_0 <= cLowTime )
+		if( cycle_time <= cLowTime )
 		{
 			demand_target = cDemandSpeedLow;
 			mDemandSpeed = Mathf.Lerp( mDemandSpeed, cDemandSpeedLow, 0.1f );
