@@ -88,14 +88,14 @@ public class TitleMenuPanel : KuiPanelControl
             // Otherwise play resumes at the highest level index entered, which must be a valid
             // index into Cons.cProductLevels.
             var levelIdx = PlaySaveData.gi().GetEnterLevelIdxMax();
-            var name = Cons.cProductLevels[levelIdx];
+            var levelName = Cons.cProductLevels[levelIdx];
             var option = new MyLoadLevelOption
             {
                 mWipeInTime = 2f,
                 mSceneActivateWaitTask = fadeOutBgmTask,
                 mSceneInitInfo = GameSceneInitInfo.MakeForEntryRestart()
             };
-            Global.gi().MyLoadLevel(name, option);
+            Global.gi().MyLoadLevel(levelName, option);
         }
     }
 

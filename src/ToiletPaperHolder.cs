@@ -80,9 +80,9 @@ public class ToiletPaperHolder : TouchObjBase
 
 		Player.Instance.StartIdle();
 		// The held paper is taken from the player and parked, inactive, under this holder.
-		Component hold = (Component)Player.Instance.StealHoldObj();
-		hold.transform.parent = transform;
-		hold.gameObject.SetActive(false);
+		Component held_paper = (Component)Player.Instance.StealHoldObj();
+		held_paper.transform.parent = transform;
+		held_paper.gameObject.SetActive(false);
 
 		// 前背景切り替える
 		mSpPaper2.gameObject.SetActive(true);

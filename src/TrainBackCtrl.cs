@@ -229,7 +229,7 @@ public class TrainBackCtrl : CacheBehaviour
 		
 		if( is_out )
 		{
-			UniTask p_task_0 = EaseBack( back_time, back, back_start_x, back_end_x ); 
+			UniTask back_task = EaseBack( back_time, back, back_start_x, back_end_x ); 
 			// The cover and mask slides start 0.1 s before the background finishes, so all three
 			// end together.
 			await KuuTime.Wait( back_time - cTimeEaseCover );
@@ -242,13 +242,13 @@ public class TrainBackCtrl : CacheBehaviour
 
 			// Re-read because the cover may have moved since the caller captured its start.
 			cover_start_x = ( cover != null ? cover.transform.localPosition.x : 0f );
-			var p_task_1 = EaseCover( cTimeEaseCover, cover, cover_start_x, cover_end_x );
-			var p_task_2 = EaseMask( cTimeEaseCover, mask, mask_start_x, mask_end_x );
-			await Task.WaitAll( new UniTask[] { p_task_0, p_task_1, p_task_2 } );
+			var cover_task = EaseCover( cTimeEaseCover, cover, cover_start_x, cover_end_x );
+			var mask_task = EaseMask( cTimeEaseCover, mask, mask_start_x, mask_end_x );
+			await Task.WaitAll( new UniTask[] { back_task, cover_task, mask_task } );
 		}
 		else
 		{
-			UniTask p_task_0 = EaseBack( back_time, back, back_start_x, back_end_x ); 
+			UniTask back_task = EaseBack( back_time, back, back_start_x, back_end_x ); 
 			
 			if( cover )
 			{
@@ -261,16 +261,16 @@ public class TrainBackCtrl : CacheBehaviour
 			// The cover and mask follow only after the piece has travelled half a screen, i.e.
 			// once it reaches the view.
 			await KuuTime.Wait( camera_half_width / cSpeedTunnel );
-			var p_task_1 = EaseCover( cTimeEaseCover, cover, cover_start_x, cover_end_x );
-			var p_task_2 = EaseMask( cTimeEaseCover, mask, mask_start_x, mask_end_x );
-			await Task.WaitAll( new UniTask[] { p_task_1, p_task_2 } );
+			var cover_task = EaseCover( cTimeEaseCover, cover, cover_start_x, cover_end_x );
+			var mask_task = EaseMask( cTimeEaseCover, mask, mask_start_x, mask_end_x );
+			await Task.WaitAll( new UniTask[] { cover_task, mask_task } );
 			mIsRailMaskRepeat = true;
 			if( cover )
 			{
 				SingletonMonoBehaviour<GameScene>.Instance.EnableTemporaryAllDark();
 			}
 
-			await p_task_0;
+			await back_task;
 		}
 	}
 

@@ -42,22 +42,22 @@ public class TrapezoidMesh : CacheBehaviour
 		float a7 = a5 * a4 - a3 * a6;
 		float a13 = ( a1 * a5 - a2 * a3 ) / a7;
 		float a23 = ( a2 * a4 - a1 * a6 ) / a7;
-		float[] array = new float[]
+		float[] elements = new float[]
 		{
 			p3.x * a13 - p0.x + p3.x, p1.x * a23 - p0.x + p1.x, p0.x,
 			p3.y * a13 - p0.y + p3.y, p1.y * a23 - p0.y + p1.y, p0.y,
 			a13, a23
 		};
-		Matrix4x4 ret = Matrix4x4.identity;
-		ret.m00 = array[ 0 ];
-		ret.m01 = array[ 1 ];
-		ret.m02 = array[ 2 ];
-		ret.m10 = array[ 3 ];
-		ret.m11 = array[ 4 ];
-		ret.m12 = array[ 5 ];
-		ret.m20 = array[ 6 ];
-		ret.m21 = array[ 7 ];
-		ret.m22 = 1f;
-		return ret;
+		Matrix4x4 matrix = Matrix4x4.identity;
+		matrix.m00 = elements[ 0 ];
+		matrix.m01 = elements[ 1 ];
+		matrix.m02 = elements[ 2 ];
+		matrix.m10 = elements[ 3 ];
+		matrix.m11 = elements[ 4 ];
+		matrix.m12 = elements[ 5 ];
+		matrix.m20 = elements[ 6 ];
+		matrix.m21 = elements[ 7 ];
+		matrix.m22 = 1f;
+		return matrix;
 	}
 }

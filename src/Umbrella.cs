@@ -29,13 +29,13 @@ public class Umbrella : HoldableObject, IUseStartDemo
         }
 
         // Contacts beyond 32 are dropped, so a crowded check area can miss the baggage.
-        var list = new Collider2D[32];
-        var count = mCheckArea.GetContacts(list);
+        var contacts = new Collider2D[32];
+        var count = mCheckArea.GetContacts(contacts);
         if (count > 0)
         {
             for (var i = 0; i < count; i++)
             {
-                if (list[i].transform != mBaggage.transform)
+                if (contacts[i].transform != mBaggage.transform)
                 {
                     continue;
                 }

@@ -22,19 +22,19 @@ public class Util
     public static RaycastHit2D LineCastCollision(Vector2 start, Vector2 end, LayerMask layermask, bool ignoreTrigger = true)
     {
         // 元に戻すの忘れないこと
-        var t_sw = Physics2D.queriesHitTriggers;
+        var prev_hit_triggers = Physics2D.queriesHitTriggers;
         if (ignoreTrigger)
         {
             Physics2D.queriesHitTriggers = false;
         }
 
-        var ret = Physics2D.Linecast(start, end, layermask);
+        var hit = Physics2D.Linecast(start, end, layermask);
 
-        Physics2D.queriesHitTriggers = t_sw;//元に戻すこと忘れないように
+        Physics2D.queriesHitTriggers = prev_hit_triggers;//元に戻すこと忘れないように
         // The debug line is drawn for one second on every call.
         Debug.DrawLine(start, end, Color.green, 1.0f);//取りあえず一秒
 
-        return ret;
+        return hit;
     }
 
     public static bool IsInputDebugClear()

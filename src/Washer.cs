@@ -53,7 +53,7 @@ public class Washer : TouchObjBase
 		// Picks the last threshold index whose value the remaining count reaches, or the array
 		// length if none does, e.g. thresholds {1,3} with 2 left gives 0. Both sprite arrays need
 		// an entry for every returned index.
-		int select_spr_num = mSpriteChangeClothNum.LastIndexOf(mSpriteChangeClothNum.Length, num => mClothings.Count >= num);
+		int select_spr_num = mSpriteChangeClothNum.LastIndexOf(mSpriteChangeClothNum.Length, threshold => mClothings.Count >= threshold);
 
 		if(mIsOpen)
 		{
