@@ -80,7 +80,7 @@ public class ToiletPaperHolder : TouchObjBase
 
 		Player.Instance.StartIdle();
 		// The held paper is taken from the player and parked, inactive, under this holder.
-		Component held_paper = (Component)Player.Instance.StealHoldObj();
+		Component held_paper = Player.Instance.StealHoldObj();
 		held_paper.transform.parent = transform;
 		held_paper.gameObject.SetActive(false);
 

@@ -94,7 +94,7 @@ public class VacuumCleanerGrab : GrabObject
         {
             // Reads the start sound's progress over its first 5 seconds, e.g. 2.5 s gives 0.5, and
             // the curve maps that to where the stop sound begins.
-            float seTimePer = (float)(mVacuumSeStart.time / 5);
+            float seTimePer = mVacuumSeStart.time / 5;
             se.GetAudioSource().time = mStartStopCurve.Evaluate(seTimePer) * se.GetAudioSource().clip.length;
             // The start and loop sounds end at the same DSP time the stop sound begins, so there
             // is no gap or overlap.

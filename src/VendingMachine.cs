@@ -51,7 +51,7 @@ public class VendingMachine : TouchCollectObjBase
 		// The collection runs after the animation but before the coin is taken away.
 		CollectAndNoReaction();
 		Player.Instance.StartIdle();
-		((Component)Player.Instance.StealHoldObj()).gameObject.SetActive(false);
+		Player.Instance.StealHoldObj().gameObject.SetActive(false);
 
 		// ジュースを入手
 		mJuice.gameObject.SetActive(true);
