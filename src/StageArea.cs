@@ -434,8 +434,7 @@ public class StageArea : CacheBehaviour {
     /// Can return null, same as TryFindInParent.
     /// </summary>
     public static StageArea FindInParent(Component obj) {
-        var result = TryFindInParent(obj);
-        return result;
+        return TryFindInParent(obj);
     }
 
     public bool IsCanMoveToLayer(StageLayer next_layer) {

@@ -59,8 +59,7 @@ public class Washer : TouchObjBase
 		{
 			KuuGo.Deactivate(mDoor);
 			KuuGo.Activate(mDoorOpen);
-			Sprite select_sprite = mClothesInLaundrySprites[select_spr_num];
-			mClothesInLaundry.sprite = select_sprite;
+			mClothesInLaundry.sprite = mClothesInLaundrySprites[select_spr_num];
 			mClothesInLaundry.gameObject.SetActive(true);
 		}
 		else

@@ -30,8 +30,7 @@ public class WaterBucket : HoldableObject
 	/// </summary>
 	public override void OnUnHold(Transform parent, Vector3 position, int layer, bool toFloor)
 	{
-		float try_align_x = mDrinkingFountain.TryAlignBucketX(position.x);
-		position.x = try_align_x;
+		position.x = mDrinkingFountain.TryAlignBucketX(position.x);
 		
 		base.OnUnHold(parent, position, layer, toFloor);
 	}
