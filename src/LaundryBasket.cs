@@ -48,7 +48,7 @@ public class LaundryBasket : TouchObjBase
 		// Picks the last threshold index whose cloth count is reached; e.g. thresholds {0,3,6}
 		// with 4 items selects index 1. The thresholds must be ascending and start low enough to
 		// match an empty basket.
-		int spriteIndex = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int clothNum) => mContainHoldables.Count >= clothNum);
+		int spriteIndex = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int threshold) => mContainHoldables.Count >= threshold);
 		mSprite.sprite = mBasketSprites[spriteIndex];
 	}
 

@@ -17,7 +17,7 @@ public class LaundryClothPile : TouchObjBase
 
 	private void ApplySprite()
 	{
-		int spriteIndex = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int clothNum) => mContainHoldables.Count >= clothNum);
+		int spriteIndex = KuuArray.LastIndexOf(mSpriteChangeClothNum, mSpriteChangeClothNum.Length, (int threshold) => mContainHoldables.Count >= threshold);
 		mSprite.sprite = mPileSprites[spriteIndex];
 	}
 

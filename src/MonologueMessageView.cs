@@ -56,7 +56,7 @@ public sealed class MonologueMessageView : KuuTMPNovelMessageView
     /// <returns>ページテクスチャの座標。</returns>
     private Vector2 CalcPageTexturePos(string message)
     {
-        var originalText = mLabel.text;
+        var original_text = mLabel.text;
         // A zero-width space stands in for an empty message so preferredHeight still measures one
         // line of text rather than zero.
         mLabel.text = string.IsNullOrEmpty(message) ? "\u200B" : message;
@@ -64,7 +64,7 @@ public sealed class MonologueMessageView : KuuTMPNovelMessageView
         // example, a 120 high text gives y = -120 + 25 = -95.
         var y = mLabel.preferredHeight * -1.0f + cPageTextureYOffset;
         // The original label text is put back, so measuring never changes what is shown.
-        mLabel.text = originalText;
+        mLabel.text = original_text;
         return new Vector2((PageIndicator as RectTransform).anchoredPosition.x, y);
     }
     
